@@ -52,7 +52,7 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    public void PlayAudio(string audioName, bool needTranslate)
+    public void PlayAudio(string audioName, bool needTranslate = false)
     {
         AudioClip choosedClip;
         AudioSource choosedAudioSource = EffectsAudioSource;

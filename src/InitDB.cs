@@ -23,6 +23,7 @@ public class InitDB
             return;
 
         var categories = DbCsvParcer.ParceDB();
+        DataManager.I.GameDB.DailyQuest = DbCsvDailyParser.ParceDailyDB();
         SaveDbStatus(categories);
     }
 

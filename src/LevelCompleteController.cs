@@ -35,7 +35,7 @@ public class LevelCompleteController : MonoBehaviour
     /// </summary>
     public IEnumerator SetDailyImages(IDailyQuest daily)
     {
-        var typePrize = daily.GetPrizeType() == DailyPrizeType.Gems;
+        var typePrize = daily.GetPrizeType() == DailyTypePrize.GemsPrize;
 
         SetValues(typePrize);
         yield return null;

@@ -1,0 +1,8 @@
+public enum BankItemEnum
+{
+    None,
+    BestPrice,
+    BestValue,
+    Sale,
+    LimitedTimeOffer
+}

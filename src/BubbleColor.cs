@@ -1,0 +1,7 @@
+public enum BubbleColor
+{
+    BLUE,
+    GRAY,
+    PINK,
+    TURQUOISE
+}

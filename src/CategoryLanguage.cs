@@ -1,0 +1,6 @@
+[System.Serializable]
+public class CategoryLanguage
+{
+    public LanguageEnum language;
+    public string name;
+}

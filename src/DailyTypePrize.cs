@@ -1,0 +1,5 @@
+public enum DailyTypePrize
+{
+    GemsPrize,
+    HintPrize
+}

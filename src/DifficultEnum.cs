@@ -1,0 +1,6 @@
+public enum DifficultEnum
+{
+    Easy,
+    Normal,
+    Hard
+}

@@ -1,0 +1,17 @@
+public class Step1_TutorialBuilder : ITutorialBuilder
+{
+    public void BuiltBlock1()
+    {
+        TutorialManager.I.Step1_Block1_Tutorial.SetActive(true);
+    }
+
+    public void BuiltBlock2()
+    {
+        TutorialManager.I.Step1_Block2_Tutorial.SetActive(true);
+    }
+
+    public void BuiltBlock3()
+    {
+        TutorialManager.I.Block3_Tutorial.SetActive(true);
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for Google Mobile Ads' rewarded video: loading succeeds a frame later unless a test
+// makes it fail, and Show raises the reward and the close. No ad service behind it.
+using System;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId) { }
+    }
+
+    public sealed class AdRequest
+    {
+        public sealed class Builder
+        {
+            public AdRequest Build() => new AdRequest();
+        }
+    }
+
+    public sealed class Reward : EventArgs
+    {
+        public string Type;
+        public double Amount;
+    }
+
+    public sealed class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message;
+    }
+
+    public sealed class RewardBasedVideoAd
+    {
+        static RewardBasedVideoAd _instance;
+        bool _loaded;
+
+        /// <summary>Set by a test to make every load fail.</summary>
+        public static bool FailLoading;
+
+        public static RewardBasedVideoAd Instance => _instance ??= new RewardBasedVideoAd();
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            Engine.Post(() =>
+            {
+                if (FailLoading)
+                {
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+                    return;
+                }
+                _loaded = true;
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            });
+        }
+
+        public bool IsLoaded() => _loaded;
+
+        public void Show()
+        {
+            if (!_loaded) return;
+            _loaded = false;
+            Debug.Log("[ad] rewarded video shown");
+            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
