@@ -20,17 +20,18 @@ public class BubbleDrawController : MonoBehaviour
     }
 
     /// <summary>
-    /// Appending draws a segment from the previous bubble, so this must not be the first one added.
+    /// Appending draws a segment from the previous bubble; the first bubble has none to draw.
     /// </summary>
     public void AddBubble(GameObject bubble)
     {
         _bubblePath.Add(new BubbleDrawModel(bubble));
 
-        DrawBubbles();
+        if (_bubblePath.Count > 1)
+            DrawBubbles();
     }
 
     /// <summary>
-    /// Needs at least two entries; with one, prevBubbleInt is -1 and indexing throws.
+    /// Draws from the previous entry to the last one.
     /// </summary>
     void DrawBubbles()
     {
