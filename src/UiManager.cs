@@ -202,10 +202,12 @@ public class UiManager : MonoBehaviour
             dialog.ButtonCancel.transform.gameObject.SetActive(true);
         }
 
+        dialog.ButtonOk.onClick.RemoveAllListeners();
+        dialog.ButtonCancel.onClick.RemoveAllListeners();
+        dialog.ButtonOk.onClick.AddListener(() => DisableDialogPanels(Dialog.transform.parent.gameObject));
         dialog.ButtonOk.onClick.AddListener(okAction == null
             ? () => DisableDialogPanels(Dialog.transform.parent.gameObject)
             : okAction);
-        dialog.ButtonOk.onClick.AddListener(() => DisableDialogPanels(Dialog.transform.parent.gameObject));
 
         dialog.ButtonCancel.onClick.AddListener(cancelAction == null
             ? () => DisableDialogPanels(Dialog.transform.parent.gameObject)

@@ -573,7 +573,7 @@ namespace UnityEngine
                     if (IsSerialized(f)) yield return f;
         }
 
-        /// <summary>A serialized List, array or [Serializable] class field is never null.</summary>
+        /// <summary>A serialized string, List, array or [Serializable] class field is never null.</summary>
         internal static void FillNulls(object o, int depth = 0)
         {
             if (o == null || depth > 7) return;
@@ -581,7 +581,11 @@ namespace UnityEngine
             {
                 var ft = f.FieldType;
                 var v = f.GetValue(o);
-                if (ft.IsArray)
+                if (ft == typeof(string))
+                {
+                    if (v == null) f.SetValue(o, "");
+                }
+                else if (ft.IsArray)
                 {
                     if (v == null) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
                     else foreach (var x in (Array)v) if (x != null && IsUserSerializable(x.GetType())) FillNulls(x, depth + 1);

@@ -144,10 +144,15 @@ namespace UnityEngine
 
         static bool Clickable(Button b) => b.gameObject.activeInHierarchy && b.enabled && b.interactable;
 
+        /// <summary>The active objects, the ones drawn last (on top) last.</summary>
+        static IEnumerable<GameObject> DrawOrder() =>
+            Engine.objects.Where(o => o.transform._parent == null).ToList()
+                .SelectMany(Engine.Subtree).Where(o => o.activeInHierarchy);
+
         /// <summary>Clicks the topmost clickable button that shows this label or has this name.</summary>
         public bool Click(string label)
         {
-            var button = Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Button>())
+            var button = DrawOrder().SelectMany(o => o.GetComponents<Button>())
                 .Where(b => Clickable(b) && (string.Equals(Label(b), label, StringComparison.OrdinalIgnoreCase) || string.Equals(b.name, label, StringComparison.OrdinalIgnoreCase)))
                 .LastOrDefault();
             if (button == null) return false;
@@ -164,20 +169,20 @@ namespace UnityEngine
         {
             var w = new StringWriter();
             lock (Log) { foreach (var line in Log.Skip(_printed)) w.WriteLine("  log: " + line); _printed = Log.Count; }
-            foreach (var root in Engine.objects.Where(o => o.transform._parent == null && o.activeInHierarchy))
-                foreach (var go in Engine.Subtree(root).Where(o => o.activeInHierarchy))
+            foreach (var go in DrawOrder())
+            {
+                var pos = ScreenPosition(go);
+                var at = $" @ ({pos.x:0},{pos.y:0})";
+                if (go.name.EndsWith("Panel") || go.name.EndsWith("Dialog")) w.WriteLine("[" + go.name + "]");
+                var button = go.GetComponent<Button>();
+                if (button != null) w.WriteLine($"  <{Label(button)}>{(Clickable(button) ? "" : " (disabled)")}{at}");
+                var owner = go.transform._parent?.GetComponent<Button>();
+                foreach (var g in go.GetComponents<Graphic>().Where(g => g.enabled))
                 {
-                    var pos = ScreenPosition(go);
-                    var at = $" @ ({pos.x:0},{pos.y:0})";
-                    if (go.name.EndsWith("Panel") || go.name.EndsWith("Dialog")) w.WriteLine("[" + go.name + "]");
-                    var button = go.GetComponent<Button>();
-                    if (button != null) w.WriteLine($"  <{Label(button)}>{(Clickable(button) ? "" : " (disabled)")}{at}");
-                    foreach (var g in go.GetComponents<Graphic>().Where(g => g.enabled))
-                    {
-                        var text = g is Text t ? t.text : (g as TMPro.TextMeshProUGUI)?.text;
-                        if (!string.IsNullOrEmpty(text) && (button == null || text != Label(button))) w.WriteLine($"  \"{text}\"{at}");
-                    }
+                    var text = g is Text t ? t.text : (g as TMPro.TextMeshProUGUI)?.text;
+                    if (!string.IsNullOrEmpty(text) && (owner == null || text != Label(owner))) w.WriteLine($"  \"{text}\"{at}");
                 }
+            }
             return w.ToString();
         }
 

@@ -17,16 +17,18 @@ public sealed class GameSession : IDisposable
     public readonly GameServer Server;
     public Host Host;
 
-    public GameSession()
+    /// <param name="beforeFirstFrame">Runs once the process is fresh, before any frame (a stand-in's test setting).</param>
+    public GameSession(Action beforeFirstFrame = null)
     {
         Server = new GameServer(null);
-        Launch();
+        Launch(beforeFirstFrame);
     }
 
     /// <summary>A new process on the same saved data: it runs until the lobby shows.</summary>
-    public void Launch()
+    public void Launch(Action beforeFirstFrame = null)
     {
         Host = GameStart.Launch(Folder, Server.Url);
+        beforeFirstFrame?.Invoke();
         Assert.True(Host.StepUntil(() => Host.Find("SplashOverlay") == null && UiManager.I != null));
         Host.Wait(0.5f);
     }
