@@ -73,7 +73,7 @@ public class PromoHelper : MonoBehaviour
     {
         if (model != null)
         {
-            BankManager.I.AddHints(model.additionalValue);
+            BankManager.I.AddGems(model.additionalValue);
             model.isBought = true;
             DataManager.I.SaveData();
             DialogHelper.I.AddPromoDialog(0, model.additionalValue);

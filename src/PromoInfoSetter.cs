@@ -218,6 +218,8 @@ public class PromoInfoSetter : MonoBehaviour
     /// </summary>
     public IEnumerator RefreshPromoItem(int dealId)
     {
+        // A deal is started from PromoManager.Start, before Update has copied the token.
+        _backToken = DataManager.I.GameDB.ServerToken;
         WWWForm form = new WWWForm();
         form.AddField("dealId", dealId);
 

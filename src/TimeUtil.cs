@@ -124,8 +124,8 @@ public class TimeUtil
             }
         }
 
-        // LastEnterToGame is not updated here, so the next visit is still compared with the older
-        // date.
+        // A longer gap restarts the streak from this visit.
+        DataManager.I.GameDB.UserPromoHolder.LastEnterToGame = timestamp;
         DataManager.I.GameDB.UserPromoHolder.DayСontinuousSequence = 1;
         DataManager.I.SaveData();
     }

@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class ServerTests
+{
+    static int Exchanges(GameSession game) => game.Server.Requests.Count(r => r == "POST /auth/token");
+
+    static PromoItemModel Deal(string screenName) =>
+        DataManager.I.GameDB.UserPromoHolder.models.SingleOrDefault(m => m.screenName == screenName);
+
+    [Fact]
+    public void SignInExchangesTheTokenOnceAndTheNextLaunchReusesIt()
+    {
+        using var game = new GameSession();
+        Assert.True(game.Host.StepUntil(() => DataManager.I.GameDB.ServerToken != "" && PushManager.I.GetFCMToken() != ""));
+        var token = DataManager.I.GameDB.ServerToken;
+        Assert.Equal(1, Exchanges(game));
+        var log = game.Host.Find("AuthLog").GetComponent<TextMeshProUGUI>();
+        Assert.Contains("Signed in", log.text);
+
+        game.Host.Run(() => AuthManager.I.StartCoroutine(AuthManager.I.GetPlayerInfoTest()));
+        Assert.True(game.Host.StepUntil(() => AuthManager.I.text.text.StartsWith("{\"UpdatesInfo\":{\"id\":")));
+        game.Click("Settings");
+        foreach (var button in new[] { "User info", "Reload", "Sign out", "Sign in" }) game.Click(button);
+        foreach (var line in new[] { "Current user info:", "Reload completed", "Signing out.", "Attempting to sign anonymously..." })
+            Assert.Contains(line, log.text);
+
+        game.Launch();
+        Assert.True(game.Host.StepUntil(() => AuthManager.I.AuthToken != "" && DataManager.I.GameDB.ActiveBankItems[1].HintCount == 30));
+        Assert.Equal(token, AuthManager.I.BackToken);
+        Assert.Equal(1, Exchanges(game));
+    }
+
+    [Fact]
+    public void FinishedSessionsAreUploadedByTheNextLaunch()
+    {
+        using var game = new GameSession();
+        var first = SessionManager.I.CurrentSessionInfo;
+        Assert.Equal(100, first.clientVersion);
+        Assert.Equal("Stand-in device", first.deviceInfo);
+        Assert.Matches(@"^[+-]\d\d:\d\d$", first.timeZoneUTC);
+        Assert.Equal(50, first.balanceGems);
+        Assert.InRange(first.sessionStartDate, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        game.Click("Bank");
+        game.Click("Watch ad");
+        game.Click("Exchange");
+        game.Click("Get hints");
+        Assert.Equal(1, first.adWatch);
+        Assert.Equal(6, first.hintsAddAfterExchange);
+        Assert.Equal(0, first.balanceGems);
+
+        game.Launch();
+
+        Assert.True(game.Host.StepUntil(() => game.Server.Sessions.Count == 1 && SessionManager.I.SessionsDB.AllSessionsInfo.Count == 1));
+        var sent = game.Server.Sessions[0];
+        Assert.Equal(1, (int)sent["id"]);
+        Assert.Equal(1, (int)sent["adWatch"]);
+        Assert.True((bool)sent["IsFinished"]);
+        Assert.Equal(2, SessionManager.I.CurrentSessionInfo.id);
+    }
+
+    [Fact]
+    public void AnEligibleDealIsStartedShownAndExpires()
+    {
+        using var game = new GameSession();
+        game.Server.Deals[0]["duration"] = 3;
+        game.Server.Deals[2]["isActive"] = false;
+        game.PassTutorial();
+        Assert.True(game.Host.StepUntil(() => DataManager.I.GameDB.UserPromoHolder.models.Count == 5 && DataManager.I.GameDB.BankItems[2].HintCount == 80));
+
+        game.Launch();
+
+        Assert.True(game.Active("ActionDialog"));
+        var deal = Deal("ActionDialog");
+        Assert.True(deal.isActive);
+        Assert.Equal(deal.timeStart + 3, deal.timeEnd);
+        var dialog = game.Host.Find("ActionDialog").GetComponent<ActionDialog>();
+        Assert.Equal("200", dialog.GemsCount.text);
+        Assert.Equal("100", dialog.HintCount.text);
+        Assert.Equal("$3.99", dialog.Price.text);
+        Assert.Matches(@"^(19|20)%$", dialog.Benefit.text);
+        Assert.True(game.Host.StepUntil(() => game.Server.Requests.Contains("POST /wordBubbles/deal/start-timer")));
+        game.Click("Buy");
+        Assert.Contains("[store] hints_60: not paid", game.Host.Log);
+        Assert.True(deal.isActivePurchase && !deal.isBought);
+
+        Assert.True(game.Host.StepUntil(() => !game.Active("ActionDialog"), 6));
+
+        Assert.True(deal.isExpired && !deal.isActive);
+        game.Launch();
+        Assert.True(Deal("ActionDialog").isExpired);
+    }
+
+    [Fact]
+    public void AFreeGemsDealTheServerMarksActiveIsShownAndPays()
+    {
+        using var game = new GameSession();
+        Assert.True(game.Host.StepUntil(() => Deal("FreeGems") != null));
+        Assert.False(Deal("FreeGems").isActive);
+        game.Launch();
+        Assert.True(game.Host.StepUntil(() => Deal("FreeGems").isActive));
+
+        game.Launch();
+
+        Assert.True(game.Active("FreeGems"));
+        Assert.Equal("Allow notifications and get 50 gems", game.Host.Find("FreeGems").GetComponent<FreeGems>().GemsTextCommon.text);
+        game.Click("Close");
+        Assert.True(Deal("FreeGems").requirementsPrize.userCancelFirstDisplay);
+        Assert.False(Deal("FreeGems").isActive);
+        Assert.Equal(0, DataManager.I.GameDB.UserPromoHolder.LevelsComplete);
+
+        Deal("FreeGems").isActive = true;
+        DataManager.I.SaveData();
+        game.Launch();
+        int gems = DataManager.I.GameDB.Gems;
+        game.Click("Get");
+
+        Assert.Equal(gems + 50, DataManager.I.GameDB.Gems);
+        Assert.True(Deal("FreeGems").isBought);
+        Assert.Equal("You got 50 gems!", UiManager.I.Dialog.GetComponent<DialogController>().BodyText.text);
+    }
+
+    [Fact]
+    public void TheConnectionCheckRunsTheActionOrSaysThereIsNoConnection()
+    {
+        using var game = new GameSession();
+        bool ran = false;
+        game.Host.Run(() => ConnectionListener.I.CheckConnection(() => ran = true));
+        Assert.True(game.Host.StepUntil(() => ran));
+
+        Application.internetReachability = NetworkReachability.NotReachable;
+        game.Host.Run(() => ConnectionListener.I.CheckConnection(() => Assert.Fail("ran offline")));
+        game.Host.Wait(0.5f);
+
+        Assert.Equal("No internet connection", UiManager.I.Dialog.GetComponent<DialogController>().BodyText.text);
+    }
+}
