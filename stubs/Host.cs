@@ -171,11 +171,18 @@ namespace UnityEngine
             lock (Log) { foreach (var line in Log.Skip(_printed)) w.WriteLine("  log: " + line); _printed = Log.Count; }
             foreach (var go in DrawOrder())
             {
+                if (go.transform._parent != null && go.transform._parent.name.EndsWith("Bubble(Clone)") || go.transform._parent?._parent?.name.EndsWith("Bubble(Clone)") == true) continue;
                 var pos = ScreenPosition(go);
                 var at = $" @ ({pos.x:0},{pos.y:0})";
                 if (go.name.EndsWith("Panel") || go.name.EndsWith("Dialog")) w.WriteLine("[" + go.name + "]");
                 var button = go.GetComponent<Button>();
                 if (button != null) w.WriteLine($"  <{Label(button)}>{(Clickable(button) ? "" : " (disabled)")}{at}");
+                if (go.name.EndsWith("Bubble(Clone)") && go.GetComponent<Image>() is Image image && image.enabled)
+                {
+                    var letter = go.GetComponentInChildren<TMPro.TextMeshProUGUI>();
+                    w.WriteLine($"  ({(letter != null && letter.enabled ? letter.text : " ")}){at}");
+                    continue;
+                }
                 var owner = go.transform._parent?.GetComponent<Button>();
                 foreach (var g in go.GetComponents<Graphic>().Where(g => g.enabled))
                 {
