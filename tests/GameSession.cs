@@ -47,6 +47,22 @@ public sealed class GameSession : IDisposable
         for (int i = 0; i < 3; i++) Click("Next");
     }
 
+    /// <summary>Passes the tutorial and opens the first level (one word on a 2x2 grid).</summary>
+    public void OpenFirstLevel()
+    {
+        PassTutorial();
+        Click("Category 1");
+        Click("1");
+    }
+
+    /// <summary>Plays the first level, then opens the second (three words on a 3x3 grid).</summary>
+    public void OpenSecondLevel()
+    {
+        OpenFirstLevel();
+        PlayLevel();
+        Click("Next");
+    }
+
     public Vector2[] WordPath(int word) =>
         LevelManager.I._bubbles.Where(c => c.wordId == word)
             .OrderBy(c => int.Parse(c.bubble.GetComponentInChildren<Text>().text))

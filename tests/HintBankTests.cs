@@ -7,22 +7,13 @@ using Xunit;
 
 public class HintBankTests
 {
-    static void OpenSecondLevel(GameSession game)
-    {
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
-        game.PlayLevel();
-        game.Click("Next");
-    }
-
     static string Text(GameObject root, string path) => root.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
 
     [Fact]
     public void AHintShowsTheNextLetterAndIsSavedWithTheLevel()
     {
         using var game = new GameSession();
-        OpenSecondLevel(game);
+        game.OpenSecondLevel();
         var first = LevelManager.I._smallBubbles[0].bubble[0].GetComponentInChildren<TextMeshProUGUI>();
         Assert.False(first.enabled);
 

@@ -5,15 +5,6 @@ using Xunit;
 
 public class LevelTests
 {
-    /// <summary>Plays level 1 of the first category, then opens level 2 (three words on a 3x3 grid).</summary>
-    static void OpenSecondLevel(GameSession game)
-    {
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
-        game.PlayLevel();
-        game.Click("Next");
-    }
 
     static int Pops(GameSession game) => game.Host.Log.Count(l => l.StartsWith("[sound] pop_"));
 
@@ -21,9 +12,7 @@ public class LevelTests
     public void PlayingACategoryThroughPaysUnlocksAndIsSaved()
     {
         using var game = new GameSession();
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
+        game.OpenFirstLevel();
         Assert.True(game.Active("GamePanel"));
         Assert.Equal(new[] { "LION" }, LevelManager.I._words);
         var db = DataManager.I.GameDB;
@@ -62,7 +51,7 @@ public class LevelTests
     public void OnlyAWordSpelledInOrderIsFound()
     {
         using var game = new GameSession();
-        OpenSecondLevel(game);
+        game.OpenSecondLevel();
         var backwards = game.WordPath(0).Reverse().ToArray();
 
         game.Host.Touch(backwards);
@@ -76,7 +65,7 @@ public class LevelTests
     public void ANonNeighbourIsSkippedAndABackStepDropsTheLastPick()
     {
         using var game = new GameSession();
-        OpenSecondLevel(game);
+        game.OpenSecondLevel();
         var start = LevelManager.I._bubbles.First(c => c.wordId == 0 && c.bubble.GetComponentInChildren<UnityEngine.UI.Text>().text == "0");
         var far = LevelManager.I._bubbles.FirstOrDefault(c => Math.Abs(c.location.x - start.location.x) > 1 || Math.Abs(c.location.y - start.location.y) > 1);
         var path = game.WordPath(0);
@@ -96,9 +85,7 @@ public class LevelTests
     public void AReplayPaysNothing()
     {
         using var game = new GameSession();
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
+        game.OpenFirstLevel();
         game.PlayLevel();
         int gems = DataManager.I.GameDB.Gems;
         game.Click("Back");

@@ -35,9 +35,7 @@ public class SettingsTests
     public void AChosenColourRecoloursAndHolds()
     {
         using var game = new GameSession();
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
+        game.OpenFirstLevel();
         game.Host.Run(() => SettingsManager.I.OpenChangeColor());
 
         game.Click("PINK");
@@ -60,9 +58,7 @@ public class SettingsTests
     public void ALanguageChangesEveryText()
     {
         using var game = new GameSession();
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
+        game.OpenFirstLevel();
         game.Host.Run(() => SettingsManager.I.OpenChangeLanguage());
 
         game.Click("Russian");
@@ -181,9 +177,7 @@ public class SettingsTests
     public void HelpShowsThreeStepsAndClosesBackToTheLevel()
     {
         using var game = new GameSession();
-        game.PassTutorial();
-        game.Click("Category 1");
-        game.Click("1");
+        game.OpenFirstLevel();
 
         game.Click("Help");
 
