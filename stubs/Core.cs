@@ -23,8 +23,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
         public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => _children.Count;
-        public Transform GetChild(int index) => _children[index];
 
         public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
         public Vector3 position
@@ -155,7 +153,6 @@ namespace UnityEngine
         public int positionCount;
         [SerializeField] Vector3[] _positions = new Vector3[0];
         public void SetPositions(Vector3[] positions) { _positions = positions.ToArray(); }
-        public Vector3 GetPosition(int index) => _positions[index];
     }
 
     public sealed class ParticleSystem : Component
@@ -196,7 +193,6 @@ namespace UnityEngine
             isPlaying = true;
             Debug.Log((loop ? "[music] " : "[sound] ") + clip.name);
         }
-        public void Stop() { isPlaying = false; }
     }
 
     public sealed class TextAsset : Object
@@ -251,7 +247,6 @@ namespace UnityEngine
     {
         internal static List<string> errors = new List<string>();
         public static void Log(object message) => Engine.log(message?.ToString());
-        public static void LogWarning(object message) => Engine.log("[warning] " + message);
         public static void LogError(object message)
         {
             errors.Add(message?.ToString());
@@ -319,7 +314,6 @@ namespace UnityEngine
         };
 
         public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, Settings);
-        public static string ToJson(object obj, bool prettyPrint) => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
 
         public static T FromJson<T>(string json)
         {

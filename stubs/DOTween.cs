@@ -10,7 +10,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { Linear, InQuad }
 
     public abstract class Tween
     {
@@ -70,7 +70,6 @@ namespace DG.Tweening
             if (!_begun) { _start = _get(); _begun = true; }
             float t = _duration <= 0 ? 1 : Math.Min(1, p / _duration);
             if (ease == Ease.InQuad) t *= t;
-            else if (ease == Ease.OutQuad) t = t * (2 - t);
             _set(_start + (_end - _start) * t);
         }
     }

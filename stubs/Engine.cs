@@ -46,13 +46,6 @@ namespace UnityEngine
             Engine.AwakeClone(copy);
             return copy;
         }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = Engine.Clone(original, parent);
-            Engine.AwakeClone(copy);
-            return copy;
-        }
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, (Transform)null);
     }
 
     public sealed class GameObject : Object
@@ -68,17 +61,12 @@ namespace UnityEngine
             Engine.objects.Add(this);
             new RectTransform().Attach(this);
         }
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (var t in types) AddComponent(t);
-        }
 
         public string tag { get => _tag; set => _tag = value; }
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => !destroyed && _activeSelf && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => _tag == t;
 
         public void SetActive(bool value)
         {
@@ -103,7 +91,6 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t && !c.destroyed) return t;
             return default;
         }
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -128,7 +115,6 @@ namespace UnityEngine
         public override string name { get => _go.name; set => _go.name = value; }
         public string tag { get => _go.tag; set => _go.tag = value; }
         public T GetComponent<T>() => _go.GetComponent<T>();
-        public Component GetComponent(Type type) => _go.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
     }
@@ -151,11 +137,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var r in Engine.routines) if (r.owner == this && r.Holds(routine)) r.done = true;
-        }
-        public void StopAllCoroutines() { foreach (var r in Engine.routines) if (r.owner == this) r.done = true; }
     }
 
     public class ScriptableObject : Object
@@ -201,7 +182,6 @@ namespace UnityEngine
         object _wait;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; _routine = routine; }
-        internal bool Holds(IEnumerator e) => ReferenceEquals(_routine, e);
 
         internal bool Ready()
         {
@@ -227,7 +207,7 @@ namespace UnityEngine
             _wait = _routine.Current;
             _waitFrame = Engine.frame;
             if (_wait is WaitForSeconds w) _resumeAt = Engine.time + w.seconds;
-            else if (_wait is IEnumerator nested && !(_wait is CustomYieldInstruction)) _wait = Engine.StartCoroutine(owner, nested) ?? (object)null;
+            else if (_wait is IEnumerator nested && !(_wait is CustomYieldInstruction)) _wait = Engine.StartCoroutine(owner, nested);
         }
     }
 
@@ -255,7 +235,6 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.deltaTime;
         public static float time => Engine.time;
-        public static int frameCount => Engine.frame;
     }
 
     /// <summary>The engine's inner state and rules; the host drives it frame by frame.</summary>

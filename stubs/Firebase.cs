@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Firebase
 {
-    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavailableMissing, UnavailablePermission, UnavailableUpdaterequired, UnavailableUpdating, UnavailableOther }
+    public enum DependencyStatus { Available, UnavailableOther }
 
     public sealed class AppOptions
     {
@@ -26,13 +26,12 @@ namespace Firebase
     {
         static Dictionary<string, FirebaseApp> Apps = new Dictionary<string, FirebaseApp>();
         public string Name { get; private set; }
-        public AppOptions Options { get; private set; }
 
         public static FirebaseApp DefaultInstance => Create(new AppOptions(), "__FIRAPP_DEFAULT");
 
         public static FirebaseApp Create(AppOptions options, string name)
         {
-            if (!Apps.TryGetValue(name, out var app)) Apps[name] = app = new FirebaseApp { Name = name, Options = options };
+            if (!Apps.TryGetValue(name, out var app)) Apps[name] = app = new FirebaseApp { Name = name };
             return app;
         }
 

@@ -20,13 +20,10 @@ namespace GoogleMobileAds.Api
 
     public sealed class Reward : EventArgs
     {
-        public string Type;
-        public double Amount;
     }
 
     public sealed class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public sealed class RewardBasedVideoAd
@@ -39,7 +36,6 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance => _instance ??= new RewardBasedVideoAd();
 
-        public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -50,11 +46,10 @@ namespace GoogleMobileAds.Api
             {
                 if (FailLoading)
                 {
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
                     return;
                 }
                 _loaded = true;
-                OnAdLoaded?.Invoke(this, EventArgs.Empty);
             });
         }
 
@@ -65,7 +60,7 @@ namespace GoogleMobileAds.Api
             if (!_loaded) return;
             _loaded = false;
             Debug.Log("[ad] rewarded video shown");
-            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

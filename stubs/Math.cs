@@ -10,10 +10,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public override bool Equals(object o) => o is Vector2 v && v == this;
@@ -80,7 +76,6 @@ namespace UnityEngine
         public static int Abs(int i) => Math.Abs(i);
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Clamp01(float f) => f < 0 ? 0 : f > 1 ? 1 : f;
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
 
     public static class Random
@@ -89,7 +84,6 @@ namespace UnityEngine
         public static void InitState(int seed) { _random = new System.Random(seed); }
         /// <summary>Int overload excludes max; float overload includes it.</summary>
         public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
-        public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
         public static float value => (float)_random.NextDouble();
     }
 }

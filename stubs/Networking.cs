@@ -91,7 +91,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public bool isDone { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
@@ -119,7 +118,6 @@ namespace UnityEngine.Networking
                 isNetworkError = code == 0;
                 isHttpError = code >= 400;
                 if (downloadHandler != null) downloadHandler.text = body;
-                isDone = true;
                 op.progress = 1f;
                 op.isDone = true;
             }, TaskScheduler.Default);

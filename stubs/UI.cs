@@ -55,7 +55,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public void RemoveListener(UnityAction call) => _calls.Remove(call);
         public void RemoveAllListeners() => _calls.Clear();
         public void Invoke()
         {
@@ -164,7 +163,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Constraint { Flexible, FixedColumnCount }
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
         public Constraint constraint = Constraint.FixedColumnCount;

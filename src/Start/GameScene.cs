@@ -20,14 +20,11 @@ public static class GameScene
     static readonly string[] Consumables = { "hints_10", "hints_25", "hints_60", "hints_150" };
     static readonly string[] NonConsumables = { "hints_1000" };
 
-    static List<Sprite> ColorSprites(string kind)
+    static List<Sprite> ColorSprites()
     {
         var list = new List<Sprite>();
         foreach (var color in ColorNames)
-        {
-            var sprite = Blank(color);
-            list.Add(sprite);
-        }
+            list.Add(Blank(color));
         return list;
     }
 
@@ -115,10 +112,10 @@ public static class GameScene
         touchManager.text = Node("TouchLog", touchManager.gameObject, 0, 0).AddComponent<Text>();
 
         // ---- art ----
-        ui.BackgroundCommonColor = ColorSprites("background");
-        ui.BackgroundLobbiColor = ColorSprites("lobby");
-        ui.BubbleColorImage = ColorSprites("bubble");
-        ui.BubbleFindedImage = ColorSprites("found");
+        ui.BackgroundCommonColor = ColorSprites();
+        ui.BackgroundLobbiColor = ColorSprites();
+        ui.BubbleColorImage = ColorSprites();
+        ui.BubbleFindedImage = ColorSprites();
         ui.blue = new Color(0.2f, 0.4f, 0.9f);
         ui.gray = new Color(0.4f, 0.4f, 0.4f);
         ui.pink = new Color(0.9f, 0.4f, 0.6f);
@@ -443,7 +440,7 @@ public static class GameScene
 
         // promo dialogs, tagged with the deal screen names
         promoManager.PromoPanels = new List<GameObject>();
-        var action = PromoDialog("ActionDialog", dialogs, ui, promoManager).AddComponent<ActionDialog>();
+        var action = PromoDialog("ActionDialog", dialogs, promoManager).AddComponent<ActionDialog>();
         action.GemsCount = Label("GemsCount", action.gameObject, "", 300, 80, -200, 250);
         action.HintCount = Label("HintCount", action.gameObject, "", 300, 80, 200, 250);
         action.HintWord = Label("HintWord", action.gameObject, "", 300, 60, 200, 180);
@@ -452,23 +449,23 @@ public static class GameScene
         action.Timer = Label("Timer", action.gameObject, "", 300, 80, 0, -60);
         PromoButtons(action.gameObject, action.BuyPromo, action.CloseDialog, ui, dialogs);
 
-        var hotDeal = PromoDialog("HotDealDialog", dialogs, ui, promoManager).AddComponent<HotDealDialog>();
+        var hotDeal = PromoDialog("HotDealDialog", dialogs, promoManager).AddComponent<HotDealDialog>();
         hotDeal.DescriptionHeader = Label("Header", hotDeal.gameObject, "", 600, 80, 0, 250);
         hotDeal.DescriptionBody = Label("Body", hotDeal.gameObject, "", 600, 160, 0, 100);
         hotDeal.Timer = Label("Timer", hotDeal.gameObject, "", 300, 80, 0, -60);
         PromoButtons(hotDeal.gameObject, hotDeal.BuyPromo, hotDeal.CloseDialog, ui, dialogs);
 
-        var freeGems = PromoDialog("FreeGems", dialogs, ui, promoManager).AddComponent<FreeGems>();
+        var freeGems = PromoDialog("FreeGems", dialogs, promoManager).AddComponent<FreeGems>();
         freeGems.GemsText = Label("Gems", freeGems.gameObject, "", 300, 80, 0, 250);
         freeGems.GemsTextCommon = Label("Body", freeGems.gameObject, "", 700, 160, 0, 100);
         Button("Buy", freeGems.gameObject, "Get", 300, 120, -180, -250, freeGems.BuyPromo);
         Button("Close", freeGems.gameObject, "Close", 300, 120, 180, -250, freeGems.CloseDialog);
 
-        var rate = PromoDialog("RateDialog", dialogs, ui, promoManager).AddComponent<RateDialog>();
+        var rate = PromoDialog("RateDialog", dialogs, promoManager).AddComponent<RateDialog>();
         rate.Gems = Label("Gems", rate.gameObject, "", 700, 160, 0, 150);
         PromoButtons(rate.gameObject, rate.BuyPromo, rate.CloseDialog, ui, dialogs);
 
-        var watch = PromoDialog("WatchAdDialog", dialogs, ui, promoManager).AddComponent<WatchAdDialog>();
+        var watch = PromoDialog("WatchAdDialog", dialogs, promoManager).AddComponent<WatchAdDialog>();
         watch.GemsText = Label("Gems", watch.gameObject, "", 300, 80, 0, 150);
         PromoButtons(watch.gameObject, watch.BuyPromo, watch.CloseDialog, ui, dialogs);
 
@@ -512,7 +509,7 @@ public static class GameScene
             child.gameObject.SetActive(false);
     }
 
-    static GameObject PromoDialog(string screenName, GameObject dialogs, UiManager ui, PromoManager promoManager)
+    static GameObject PromoDialog(string screenName, GameObject dialogs, PromoManager promoManager)
     {
         var go = Node(screenName, dialogs, 900, 800);
         Picture(go);
