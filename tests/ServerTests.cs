@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class ServerTests
@@ -63,17 +65,57 @@ public class ServerTests
     }
 
     [Fact]
+    public void APauseOfOverTenMinutesStartsANewSession()
+    {
+        using var game = new GameSession();
+        var first = SessionManager.I.CurrentSessionInfo;
+        var pauseStart = typeof(SessionManager).GetField("_startPauseTime", BindingFlags.Instance | BindingFlags.NonPublic);
+        game.Host.Focus(false);
+        game.Host.Focus(true);
+        Assert.Same(first, SessionManager.I.CurrentSessionInfo);
+
+        game.Host.Focus(false);
+        pauseStart.SetValue(SessionManager.I, DateTime.UtcNow.AddMinutes(-11));
+        game.Host.Focus(true);
+
+        Assert.True(first.IsFinished);
+        Assert.Equal(first.id + 1, SessionManager.I.CurrentSessionInfo.id);
+        Assert.Equal(2, SessionManager.I.SessionsDB.AllSessionsInfo.Count);
+    }
+
+    static void ShowActionDeal(GameSession game)
+    {
+        game.Server.Deals[2]["isActive"] = false;
+        game.PassTutorial();
+        Assert.True(game.Host.StepUntil(() => DataManager.I.GameDB.UserPromoHolder.models.Count == 5 && DataManager.I.GameDB.BankItems[2].HintCount == 80));
+        game.Launch();
+        Assert.True(game.Active("ActionDialog"));
+    }
+
+    [Fact]
+    public void APaidDealAddsItsHintsAndGems()
+    {
+        using var game = new GameSession();
+        ShowActionDeal(game);
+        int gems = DataManager.I.GameDB.Gems, hints = DataManager.I.GameDB.Hints;
+        TestStore.PaysPurchases = true;
+
+        game.Click("Buy");
+
+        Assert.Equal(gems + 200, DataManager.I.GameDB.Gems);
+        Assert.Equal(hints + 100, DataManager.I.GameDB.Hints);
+        Assert.True(Deal("ActionDialog").isBought && !Deal("ActionDialog").isActive);
+        Assert.Equal("You got 100 hints! + 200 gems", UiManager.I.Dialog.GetComponent<DialogController>().BodyText.text);
+    }
+
+    [Fact]
     public void AnEligibleDealIsStartedShownAndExpires()
     {
         using var game = new GameSession();
         game.Server.Deals[0]["duration"] = 3;
-        game.Server.Deals[2]["isActive"] = false;
-        game.PassTutorial();
-        Assert.True(game.Host.StepUntil(() => DataManager.I.GameDB.UserPromoHolder.models.Count == 5 && DataManager.I.GameDB.BankItems[2].HintCount == 80));
 
-        game.Launch();
+        ShowActionDeal(game);
 
-        Assert.True(game.Active("ActionDialog"));
         var deal = Deal("ActionDialog");
         Assert.True(deal.isActive);
         Assert.Equal(deal.timeStart + 3, deal.timeEnd);
