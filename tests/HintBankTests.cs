@@ -33,9 +33,9 @@ public class HintBankTests
         game.Click("Play");
         game.Click("Category 1");
         game.Click("2");
+        Assert.True(LevelManager.I._smallBubbles[0].bubble[0].GetComponentInChildren<TextMeshProUGUI>().enabled);
         game.Click("Hint");
         Assert.Equal(0, DataManager.I.GameDB.Hints);
-        Assert.True(LevelManager.I._smallBubbles[0].bubble[0].GetComponentInChildren<TextMeshProUGUI>().enabled);
 
         game.Click("Hint");
 
