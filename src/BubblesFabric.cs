@@ -125,36 +125,19 @@ public class BubblesFabric : MonoBehaviour
             GameObject ContainerCellsSmallBubble = Instantiate(ContainerSmallBubble, Vector2.zero, Quaternion.identity, ContainerPanelSmallBubble.transform);
             ContainerCellsSmallBubble.GetComponent<RectTransform>().sizeDelta = newSize;
             char[] currentWord = _words[i].ToUpper().ToCharArray();
-            int n = 0;
-            if (_hintUsed >= _words.Count)
+            // HintManager opens letters round the words (every first letter, then every second
+            // letter...), passing over words that are too short; letter j of this word is opened by
+            // the hint that counts every letter up to it in that order, so count is how many of
+            // this word's letters the used hints reached.
+            int count = 0;
+            for (int j = 0; j < currentWord.Length; j++)
             {
-                if (_hintUsed % _words.Count != 0)
-                {
-                    n = i; //if _hintUsed is not multiple to _words.Count
-                }
-                else
-                {
-                    n = 0;  //if _hintUsed is multiple to _words.Count
-                }
+                int order = 0;
+                for (int v = 0; v < _words.Count; v++)
+                    order += System.Math.Min(_words[v].Length, v <= i ? j + 1 : j);
+                if (order <= _hintUsed)
+                    count++;
             }
-            else
-            {
-                if (_hintUsed != 0)
-                {
-                    if (_words.Count % _hintUsed == 0 & _hintUsed != 1)
-                    {
-                        n = 0;  // if _words.Count is multiple _hintUsed
-                    }
-                    else
-                    {
-                        n = i; // if _words.Count is not multiple _hintUsed
-                    }
-                }
-            }
-            // count is the number of revealed letters left for this word: with 2 words and 3
-            // hints, n = i, so word 0 gets 1.5 and shows two letters, and word 1 gets 0.5 and
-            // shows one.
-            float count = _hintUsed / (float)_words.Count - n;
 
             foreach (var litera in currentWord)
             {

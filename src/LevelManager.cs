@@ -209,7 +209,6 @@ public class LevelManager : MonoBehaviour {
         Category category = LevelUtil.GetCurrentCategory(level);
 
         if (level != null && category != null) {
-            ScreenController.getInstance().PrevScreen();
             CategoryManager.I.SelectCategory(category.id);
             CategoryManager.I.SelectLevel(category, level);
         }

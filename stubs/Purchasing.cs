@@ -22,6 +22,7 @@ namespace UnityEngine.Purchasing
             ["hints_25"] = ("25 hints", "$1.99"),
             ["hints_60"] = ("60 hints", "$3.99"),
             ["hints_150"] = ("150 hints", "$7.99"),
+            ["hints_999"] = ("999 hints", "$19.99"),
             ["hints_1000"] = ("1000 hints", "$29.99"),
         };
     }

@@ -33,9 +33,10 @@ public class HintBankTests
         game.Click("Play");
         game.Click("Category 1");
         game.Click("2");
-        Assert.True(LevelManager.I._smallBubbles[0].bubble[0].GetComponentInChildren<TextMeshProUGUI>().enabled);
+        Assert.Equal(new[] { true, true, false }, LevelManager.I._smallBubbles.Select(s => s.bubble[0].GetComponentInChildren<TextMeshProUGUI>().enabled));
         game.Click("Hint");
         Assert.Equal(0, DataManager.I.GameDB.Hints);
+        Assert.True(LevelManager.I._smallBubbles[2].bubble[0].GetComponentInChildren<TextMeshProUGUI>().enabled);
 
         game.Click("Hint");
 
@@ -105,13 +106,14 @@ public class HintBankTests
         game.Click("Bank");
         var offers = BankManager.I.Offers;
 
-        Assert.Equal(new[] { "10", "30", "80", "150" }, offers.Select(o => Text(o, "CountText")));
-        Assert.Equal(new[] { "$0.99", "$1.99", "$3.99", "$7.99" }, offers.Select(o => Text(o, "PricePanel/TextPrice")));
+        Assert.Equal(new[] { "10", "30", "80", "150", "999" }, offers.Select(o => Text(o, "CountText")));
+        Assert.Equal(new[] { "$0.99", "$1.99", "$3.99", "$7.99", "$19.99" }, offers.Select(o => Text(o, "PricePanel/TextPrice")));
         Assert.Equal("hints", Text(offers[0], "TextBottom"));
         Assert.True(offers[1].transform.Find("PanelOldCount").gameObject.activeSelf);
         Assert.Equal("25", Text(offers[1], "PanelOldCount/OldCountText"));
         Assert.True(offers[1].transform.Find("Type/Sale").gameObject.activeSelf);
         Assert.True(offers[3].transform.Find("Type/BestPrice").gameObject.activeSelf);
+        Assert.True(offers[4].transform.Find("Type/BestValue").gameObject.activeSelf);
         Assert.False(offers[0].transform.Find("PanelOldCount").gameObject.activeSelf);
         Assert.Matches(@"^0[12]:\d\d:\d\d$", Text(offers[2], "Type/LimitedTimeOffer/Time"));
         Assert.Equal("Watch a video and get 10 gems", BankManager.I.RewardVideoText.text);

@@ -100,6 +100,26 @@ public class LevelTests
     }
 
     [Fact]
+    public void AfterContinueBackLeadsThroughTheLevelsToTheLobby()
+    {
+        using var game = new GameSession();
+        game.OpenFirstLevel();
+        game.PlayLevel();
+        for (int i = 0; i < 3; i++) game.Click("Back");
+        Assert.True(game.Active("LobbyPanel"));
+
+        game.Click("Continue");
+
+        Assert.Equal(new[] { "CAT", "DOG", "COW" }, LevelManager.I._words);
+        game.Click("Back");
+        Assert.True(game.Active("LevelsPanel"));
+        game.Click("Back");
+        Assert.True(game.Active("LobbyPanel"));
+        game.Host.PressEscape();
+        Assert.True(game.Host.QuitRequested);
+    }
+
+    [Fact]
     public void TheLastLevelBringsTheAllPassedDialog()
     {
         using var game = new GameSession();
@@ -116,9 +136,7 @@ public class LevelTests
         }
         DataManager.I.SaveData();
         game.Launch();
-        game.Click("Play");
-        game.Click("Category 3");
-        game.Click("1");
+        game.Click("Continue");
         Assert.Equal(new[] { "DOOR" }, LevelManager.I._words);
         game.PlayLevel();
         game.Click("Next");

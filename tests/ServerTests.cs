@@ -23,9 +23,9 @@ public class ServerTests
         var log = game.Host.Find("AuthLog").GetComponent<TextMeshProUGUI>();
         Assert.Contains("Signed in", log.text);
 
-        game.Host.Run(() => AuthManager.I.StartCoroutine(AuthManager.I.GetPlayerInfoTest()));
-        Assert.True(game.Host.StepUntil(() => AuthManager.I.text.text.StartsWith("{\"UpdatesInfo\":{\"id\":")));
         game.Click("Settings");
+        game.Click("Player info");
+        Assert.True(game.Host.StepUntil(() => AuthManager.I.text.text.StartsWith("{\"UpdatesInfo\":{\"id\":")));
         foreach (var button in new[] { "User info", "Reload", "Sign out", "Sign in" }) game.Click(button);
         foreach (var line in new[] { "Current user info:", "Reload completed", "Signing out.", "Attempting to sign anonymously..." })
             Assert.Contains(line, log.text);

@@ -17,7 +17,7 @@ public static class GameScene
 
     static readonly string[] ColorNames = { "BLUE", "GRAY", "PINK", "TURQUOISE" };
     static readonly string[] Clips = { "UI click", "Level done", "Use Hint", "Gems", "pop_1", "pop_2", "pop_3", "background-music" };
-    static readonly string[] Consumables = { "hints_10", "hints_25", "hints_60", "hints_150" };
+    static readonly string[] Consumables = { "hints_10", "hints_25", "hints_60", "hints_150", "hints_999" };
     static readonly string[] NonConsumables = { "hints_1000" };
 
     static List<Sprite> ColorSprites()
@@ -237,9 +237,9 @@ public static class GameScene
         bank.RewardVideoText = Label("RewardText", bankPanel, "", 900, 80, 0, 650);
         bank.TextCountFreeGems = Label("FreeGemsCount", bankPanel, "", 200, 80, 0, 560);
         bank.Offers = new List<GameObject>();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < BankManager.COUTN_ACTIVE_PRODUCT; i++)
         {
-            var offer = Button("Offer" + (i + 1), bankPanel, null, 900, 220, 0, 380 - i * 250);
+            var offer = Button("Offer" + (i + 1), bankPanel, null, 900, 200, 0, 420 - i * 220);
             var card = offer.gameObject;
             card.AddComponent<BankItemMono>();
             UnityEventTools.AddObjectPersistentListener(offer.onClick, bank.BuyHints, card);
@@ -298,10 +298,12 @@ public static class GameScene
         settings.LanguageText = Label("LanguageText", settingsPanel, "", 400, 60, 200, 370);
         Button("Tutorial", settingsPanel, "Tutorial", 400, 120, -200, 280, settings.StartTutorial);
         Button("Rate", settingsPanel, "Rate", 400, 120, 200, 280, settings.RateGameClickButton);
-        Button("Sign in", settingsPanel, "Sign in", 200, 100, -300, 100, auth.ButtonSignAnonym);
-        Button("User info", settingsPanel, "User info", 200, 100, -100, 100, auth.GetUserInfo);
-        Button("Reload", settingsPanel, "Reload", 200, 100, 100, 100, auth.ReloadUser);
-        Button("Sign out", settingsPanel, "Sign out", 200, 100, 300, 100, auth.SignOut);
+        Button("Sign in", settingsPanel, "Sign in", 170, 100, -350, 100, auth.ButtonSignAnonym);
+        Button("User info", settingsPanel, "User info", 170, 100, -175, 100, auth.GetUserInfo);
+        Button("Reload", settingsPanel, "Reload", 170, 100, 0, 100, auth.ReloadUser);
+        Button("Sign out", settingsPanel, "Sign out", 170, 100, 175, 100, auth.SignOut);
+        Button("Player info", settingsPanel, "Player info", 170, 100, 350, 100).onClick
+            .AddListener(() => auth.StartCoroutine(auth.GetPlayerInfoTest()));
         auth.LogTextElement = Label("AuthLog", settingsPanel, "", 850, 400, 0, -200);
         auth.text = Node("PlayerInfo", settingsPanel, 850, 100, 0, -450).AddComponent<Text>();
         UnityEventTools.AddBoolPersistentListener(
