@@ -186,13 +186,20 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
+        /// <summary>The mixer group the sound reaches the mixer through; at -80 dB it is muted.</summary>
+        public Audio.AudioMixerGroup outputAudioMixerGroup;
         public bool isPlaying { get; private set; }
         public void Play()
         {
             if (clip == null) return;
             isPlaying = true;
-            Debug.Log((loop ? "[music] " : "[sound] ") + clip.name);
+            Print();
         }
+
+        internal bool muted => outputAudioMixerGroup != null
+            && outputAudioMixerGroup.audioMixer.GetFloat(outputAudioMixerGroup.volumeParameter, out var volume) && volume <= -80f;
+
+        internal void Print() => Debug.Log((loop ? "[music] " : "[sound] ") + clip.name + (muted ? " (muted)" : ""));
     }
 
     public sealed class TextAsset : Object
@@ -336,8 +343,30 @@ namespace UnityEngine.Audio
     public sealed class AudioMixer : Object
     {
         readonly Dictionary<string, float> _values = new Dictionary<string, float>();
-        public bool SetFloat(string name, float value) { _values[name] = value; return true; }
+
+        /// <summary>Sets an exposed parameter; playing music whose group it mutes or unmutes says so.</summary>
+        public bool SetFloat(string name, float value)
+        {
+            var music = Engine.objects.SelectMany(o => o.GetComponents<AudioSource>())
+                .Where(s => s.isPlaying && s.loop && s.outputAudioMixerGroup?.audioMixer == this && s.outputAudioMixerGroup.volumeParameter == name)
+                .Select(s => (source: s, wasMuted: s.muted)).ToList();
+            _values[name] = value;
+            foreach (var (source, wasMuted) in music)
+                if (source.muted != wasMuted) source.Print();
+            return true;
+        }
+
         public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
+
+        /// <summary>A group of this mixer whose volume is the exposed parameter volumeParameter (set up in the mixer asset in Unity).</summary>
+        public AudioMixerGroup AddGroup(string name, string volumeParameter) =>
+            new AudioMixerGroup { name = name, audioMixer = this, volumeParameter = volumeParameter };
+    }
+
+    public sealed class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer { get; internal set; }
+        internal string volumeParameter;
     }
 }
 

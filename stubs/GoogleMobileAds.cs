@@ -1,5 +1,5 @@
-// Stand-in for Google Mobile Ads' rewarded video: loading succeeds a frame later unless a test
-// makes it fail, and Show raises the reward and the close. No ad service behind it.
+// Stand-in for Google Mobile Ads' rewarded video: loading succeeds a frame later unless the phone
+// is offline, and Show raises the reward and the close. No ad service behind it.
 using System;
 using UnityEngine;
 
@@ -31,9 +31,6 @@ namespace GoogleMobileAds.Api
         static RewardBasedVideoAd _instance;
         bool _loaded;
 
-        /// <summary>Set by a test to make every load fail.</summary>
-        public static bool FailLoading;
-
         public static RewardBasedVideoAd Instance => _instance ??= new RewardBasedVideoAd();
 
         public event EventHandler<Reward> OnAdRewarded;
@@ -44,7 +41,7 @@ namespace GoogleMobileAds.Api
         {
             Engine.Post(() =>
             {
-                if (FailLoading)
+                if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
                     return;

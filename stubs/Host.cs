@@ -193,31 +193,66 @@ namespace UnityEngine
             return w.ToString();
         }
 
-        /// <summary>Commands: click NAME, touch X,Y X,Y ..., escape, wait SECONDS, focus on|off, show, quit.</summary>
+        /// <summary>
+        /// Commands: click NAME, touch X,Y X,Y ..., escape, wait SECONDS, focus on|off, network on|off,
+        /// show, quit. Lines are read on another thread; between them the frame loop keeps running
+        /// in real time, 60 frames a second, and stops while the app has no focus.
+        /// </summary>
         public void RunConsole(TextReader input, TextWriter output)
         {
-            Wait(3);
-            output.Write(Screen());
-            string line;
-            while (!QuitRequested && (line = input.ReadLine()) != null)
+            var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+            new Thread(() =>
             {
+                string read;
+                while ((read = input.ReadLine()) != null) lines.Add(read);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            double nextFrame = 0;
+            bool focused = true;
+            void StepDueFrames()
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (!focused) nextFrame = now;
+                for (; nextFrame <= now; nextFrame += 1.0 / 60) Step();
+            }
+            void RunFor(double seconds)
+            {
+                double end = clock.Elapsed.TotalSeconds + seconds;
+                while (clock.Elapsed.TotalSeconds < end && !QuitRequested) { StepDueFrames(); Thread.Sleep(1); }
+            }
+
+            RunFor(3);
+            output.Write(Screen());
+            while (!QuitRequested)
+            {
+                string line;
+                if (!lines.TryTake(out line, 1))
+                {
+                    if (lines.IsCompleted) return;
+                    StepDueFrames();
+                    continue;
+                }
                 var parts = line.Trim().Split(' ', 2);
                 var arg = parts.Length > 1 ? parts[1].Trim() : "";
                 switch (parts[0].ToLowerInvariant())
                 {
-                    case "click": if (!Click(arg)) output.WriteLine("no button: " + arg); Wait(0.5f); break;
+                    case "click": if (!Click(arg)) output.WriteLine("no button: " + arg); break;
                     case "touch":
                         Touch(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
                             .Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0]), float.Parse(p[1]))).ToArray());
-                        Wait(0.5f);
                         break;
-                    case "escape": PressEscape(); Wait(0.5f); break;
-                    case "wait": Wait(float.Parse(arg)); break;
-                    case "focus": Focus(arg == "on"); Step(); break;
+                    case "escape": PressEscape(); break;
+                    case "wait": RunFor(double.Parse(arg)); break;
+                    case "focus": focused = arg == "on"; Focus(focused); break;
+                    case "network":
+                        Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                        break;
                     case "show": break;
                     case "quit": return;
-                    default: output.WriteLine("commands: click NAME | touch X,Y X,Y ... | escape | wait SECONDS | focus on|off | show | quit"); continue;
+                    default: output.WriteLine("commands: click NAME | touch X,Y X,Y ... | escape | wait SECONDS | focus on|off | network on|off | show | quit"); continue;
                 }
+                RunFor(0.5);
                 output.Write(Screen());
             }
         }

@@ -1,5 +1,4 @@
 using System.Linq;
-using GoogleMobileAds.Api;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -82,13 +81,17 @@ public class HintBankTests
     }
 
     [Fact]
-    public void WithNoVideoTheErrorLeadsBackToTheBuyHintDialog()
+    public void OfflineNoVideoReplacesTheShownOneAndTheErrorLeadsBackToTheBuyHintDialog()
     {
-        using var game = new GameSession(() => RewardBasedVideoAd.FailLoading = true);
+        using var game = new GameSession();
+        Application.internetReachability = NetworkReachability.NotReachable;
         game.Click("Bank");
+        game.Click("Watch ad");
+        Assert.Equal(60, DataManager.I.GameDB.Gems);
         game.Click("Exchange");
         game.Click("Get hints");
         Assert.True(game.Active("WatchAd"));
+        game.Host.Wait(6);
 
         game.Click("Watch ad");
 

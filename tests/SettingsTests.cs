@@ -11,14 +11,19 @@ public class SettingsTests
     static DialogController Dialog => UiManager.I.Dialog.GetComponent<DialogController>();
 
     [Fact]
-    public void MusicOffIsSavedAndAppliedAtLaunch()
+    public void SoundAndMusicOffMuteThemAndMusicOffIsAppliedAtLaunch()
     {
         using var game = new GameSession();
         Assert.Contains("[music] background-music", game.Host.Log);
         game.Click("Settings");
+        game.Click("Sound");
+        game.Click("Sound");
+        Assert.Contains("[sound] UI click (muted)", game.Host.Log);
 
         game.Click("Music");
 
+        Assert.Equal("[sound] UI click", game.Host.Log.Last(l => l.StartsWith("[sound]")));
+        Assert.Equal("[music] background-music (muted)", game.Host.Log.Last());
         Assert.True(game.Active("MusicOff") && !game.Active("MusicOn"));
         Assert.True(AudioManager.I.AudioMixerMain.GetFloat("MusicVolume", out var volume) && volume == -80);
         game.Launch();

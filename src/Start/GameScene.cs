@@ -82,7 +82,9 @@ public static class GameScene
         audioGo.AddComponent<AudioSingleton>().AudioClipsDB = clips;
         audio.AudioMixerMain = new AudioMixer { name = "Main" };
         audio.EffectsAudioSource = Node("Effects", audioGo, 0, 0).AddComponent<AudioSource>();
+        audio.EffectsAudioSource.outputAudioMixerGroup = audio.AudioMixerMain.AddGroup("Effects", "EffectsVolume");
         audio.MusicAudioSource = Node("Music", audioGo, 0, 0).AddComponent<AudioSource>();
+        audio.MusicAudioSource.outputAudioMixerGroup = audio.AudioMixerMain.AddGroup("Music", "MusicVolume");
         localization.LocalizedClips = clips;
 
         var settings = Manager(managers, "SettingsManager").AddComponent<SettingsManager>();
@@ -384,7 +386,7 @@ public static class GameScene
         hintConverter.BuyGems = buyGems;
         var watchAd = Node("WatchAd", buyHint, 800, 300, 0, -20);
         hintConverter.TextHintCoast = Label("VideoReward", watchAd, "", 300, 80, 0, 100);
-        var watchAdButton = Button("Watch ad", watchAd, "Watch ad", 400, 120, 0, -50, hintListener.WatchAdvertise);
+        Button("Watch ad", watchAd, "Watch ad", 400, 120, 0, -50, hintListener.WatchAdvertise);
         hintConverter.WatchAd = watchAd;
         hintConverter.Cancel = Button("Cancel", buyHint, "Cancel", 300, 120, 0, -350, hintListener.CloseDialog);
         ui.DialogBuyHint = buyHint;
@@ -488,7 +490,7 @@ public static class GameScene
         completeController.ButtonGetDailyPrize = Button("Get prize", complete, "Get prize", 400, 150, 0, -400, daily.GetPrize).gameObject;
         var bankWatch = Button("Watch ad", bankPanel, "Watch ad", 400, 140, -220, -700, ads.ShowRewardedVideo);
         Button("Exchange", bankPanel, "Exchange", 400, 140, 220, -700, ui.ShowDialogPanel, buyHint);
-        ads.Buttons = new[] { bankWatch, watchAdButton };
+        ads.Buttons = new[] { bankWatch };
 
         // level prefab targets
         categoryManager.CategoryPrefab = categoryButton.gameObject;
