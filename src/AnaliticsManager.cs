@@ -51,8 +51,7 @@ public class AnaliticsManager : MonoBehaviour
 
     public void BuyHint(string purchaseId, int count)
     {
-        // Sends the same event name as UseHint, but with purchase fields.
-        string message = "use_hint";
+        string message = "buy_hint";
         Dictionary<string, object> values = new Dictionary<string, object>();
         values.Add("purchase_id", purchaseId);
         values.Add("hint_count", count);

@@ -262,8 +262,10 @@ public class AuthManager : MonoBehaviour
     virtual public void Start()
     {
         // Seeding from the saved server token means Update never starts a new exchange while a
-        // cached token exists, even if the server has since rejected it.
-        BackToken = DataManager.I.GameDB.ServerToken;
+        // cached token exists, even if the server has since rejected it; an expired one is not
+        // seeded, so Update exchanges again.
+        if (DataManager.I.GameDB.ServerTokenExpires > DateTimeOffset.UtcNow.ToUnixTimeSeconds())
+            BackToken = DataManager.I.GameDB.ServerToken;
         // This continuation may run off the main thread, so InitializeFirebase and its event
         // hookups may run there as well; Unity objects should not be touched on that path.
         FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
@@ -313,6 +315,7 @@ public class AuthManager : MonoBehaviour
             tmp = "{\"UpdatesInfo\":" + tmp + "}";
             text.text = tmp.ToString();
         }
+        www.Dispose();
     }
 
     /// <summary>
@@ -354,8 +357,10 @@ public class AuthManager : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
-        // Auth is only set by InitializeFirebase, so disabling before Firebase finished
-        // initializing would throw here.
+        // Auth is only set by InitializeFirebase; disabled before that, there is nothing to
+        // unsubscribe.
+        if (Auth == null)
+            return;
         Auth.StateChanged -= AuthStateChanged;
         Auth.IdTokenChanged -= IdTokenChanged;
         Auth = null;
@@ -737,11 +742,11 @@ public class AuthManager : MonoBehaviour
 
         yield return wwwRequest.SendWebRequest();
 
-        // On error _fetchingBackToken stays true, so Update never retries the exchange in this
-        // session.
+        // On error the flag is cleared, so Update tries the exchange again.
         if (wwwRequest.error != null)
         {
             DebugLog("Eroor requesting BackTokenZ: " + wwwRequest.error + "\n");
+            _fetchingBackToken = false;
         }
         else
         {
@@ -757,9 +762,11 @@ public class AuthManager : MonoBehaviour
             Debug.Log("AppId    : " + AppId);
             Debug.Log("idToken  : " + (string.IsNullOrEmpty(AuthToken) ? "<empty>" : "<set>"));
             Debug.Log("BackToken: " + (string.IsNullOrEmpty(BackToken) ? "<empty>" : "<set>"));
-            // Persisted so that the next launch reuses the token, through Start.
+            // Persisted so that the next launch reuses the token, through Start, until it expires.
             DataManager.I.GameDB.ServerToken = BackToken;
+            DataManager.I.GameDB.ServerTokenExpires = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + BackTokenClass.expiresIn;
             DataManager.I.SaveData();
         }
+        wwwRequest.Dispose();
     }
 }

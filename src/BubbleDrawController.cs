@@ -66,14 +66,15 @@ public class BubbleDrawController : MonoBehaviour
 
 
     /// <summary>
-    /// With a single entry only its trail is cleared and the entry stays; otherwise the last entry
-    /// is cleared and removed.
+    /// With a single entry only its trail is cleared and the entry stays; an empty path is left as
+    /// it is; otherwise the last entry is cleared and removed.
     /// </summary>
     public void DeleteLastPathEffect()
     {
         if(_bubblePath.Count < 2)
         {
-            _bubblePath[0].ClearPathBubble();
+            if (_bubblePath.Count == 1)
+                _bubblePath[0].ClearPathBubble();
             return;
         }
 
@@ -115,7 +116,7 @@ public class BubbleDrawController : MonoBehaviour
         }
 
         /// <summary>
-        /// Sets BubblesPath to null after destroying, so a second call on the same model throws.
+        /// Destroys the trail objects and empties the list, so the model can be cleared again.
         /// </summary>
         public void ClearPathBubble()
         {
@@ -123,7 +124,7 @@ public class BubbleDrawController : MonoBehaviour
             {
                 Destroy(effect);
             }
-            BubblesPath = null;
+            BubblesPath.Clear();
         }
     }
 

@@ -88,6 +88,8 @@ public class CategoryManager : MonoBehaviour
         GameObjectUtil.DestroyGameObjects(_levelsObjects);
         // A fresh list, because the old objects have only been scheduled for destruction.
         _levelsObjects = new List<GameObject>();
+        // Remembered so that a language change rebuilds the level list on screen.
+        _curentCategory = category;
         CreateLevels(category);
         UiManager.I.OpenPanel(UiManager.I.GetPanel(PanelType.LevelsPanel));
     }
@@ -127,9 +129,9 @@ public class CategoryManager : MonoBehaviour
     public void CreateLevels(Category category)
     {
         _levels = new List<Level>();
-        // _levelsObjects is not reset here, so destroyed entries remain in it and new ones are
-        // appended.
+        // A fresh list, because the old objects have only been scheduled for destruction.
         ClearGameObject(_levelsObjects);
+        _levelsObjects = new List<GameObject>();
 
         string head = string.Format(LocalizationManager.GetTextByKey("cat_header"), category.id);
         CategoryHeadText.text = head;

@@ -26,6 +26,7 @@ public class ConnectionListener : MonoBehaviour {
     public void CheckConnection(UnityAction action) {
         if (Application.internetReachability == NetworkReachability.NotReachable) {
             DialogHelper.I.NoConnectionErrorDialog();
+            return;
         }
         StartCoroutine(checkInternetConnection((isConnected) => {
             if (isConnected)
@@ -44,5 +45,6 @@ public class ConnectionListener : MonoBehaviour {
         else {
             action.Invoke(true);
         }
+        www.Dispose();
     }
 }

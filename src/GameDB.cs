@@ -19,6 +19,10 @@ public class GameDB
     public LanguageEnum Language;
     public BubbleColor color;
     public string ServerToken = string.Empty;
+    /// <summary>
+    /// When ServerToken expires, in seconds since the Unix epoch (UTC).
+    /// </summary>
+    public long ServerTokenExpires;
     public List<Category> AllLevelsInfo = new List<Category>();
     public DailyModel DailyQuest = new DailyModel();
     public List<BankItem> BankItems = new List<BankItem>();

@@ -82,8 +82,8 @@ public class PirateImageSizeController : MonoBehaviour
         var aspectImage = widthOld / heightOld;
 
         var width = Container.GetComponent<RectTransform>().sizeDelta.x;
-        // Height is width times the width/height ratio taken from the image's original sizeDelta.
-        var height = (Container.GetComponent<RectTransform>().sizeDelta.x) * aspectImage;
+        // Height is width divided by the width/height ratio, keeping the image's original aspect.
+        var height = (Container.GetComponent<RectTransform>().sizeDelta.x) / aspectImage;
 
         BottomImage.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
 

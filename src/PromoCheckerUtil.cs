@@ -185,8 +185,8 @@ public class PromoCheckerUtil
     }
 
     /// <summary>
-    /// Passes when at least one listed promo is neither active nor bought; an unknown id fails the
-    /// whole check.
+    /// Passes when at least one listed promo is active or bought; an unknown id fails the whole
+    /// check.
     /// </summary>
     private static bool CheckPromoOneOf(long[] promoIdOneOfCompleteBefore)
     {
@@ -194,7 +194,6 @@ public class PromoCheckerUtil
             return true;
         }
 
-        bool isOk = false;
         var holder = DataManager.I.GameDB.UserPromoHolder;
 
         var models = holder.models;
@@ -208,17 +207,11 @@ public class PromoCheckerUtil
                 return false;
             }
 
-            if (!currentModel.isActive && !currentModel.isBought) {
-                isOk = true;
-            } else {
+            if (currentModel.isActive || currentModel.isBought) {
                 someComplete = true;
             }
         }
 
-        if (!someComplete && !isOk) {
-            isOk = false;
-        }
-
-        return isOk;
+        return someComplete;
     }
 }

@@ -125,6 +125,7 @@ public class PromoInfoSetter : MonoBehaviour
             _isDataRefresh = true;
         }
         _isDataRequestInProcess = false;
+        request.Dispose();
     }
 
     /// <summary>
@@ -153,6 +154,7 @@ public class PromoInfoSetter : MonoBehaviour
         {
             Debug.Log("SetPromoData error: " + wwwRequest.downloadHandler.text);
         }
+        wwwRequest.Dispose();
     }
 
     /// <summary>
@@ -243,6 +245,7 @@ public class PromoInfoSetter : MonoBehaviour
             var model = DataManager.I.GameDB.UserPromoHolder.models.SingleOrDefault(m => m.id == dealId);
             DataManager.I.SaveData();
         }
+        wwwRequest.Dispose();
     }
 
     private void RefreshUserPromoItem(Deals deal)

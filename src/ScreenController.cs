@@ -17,10 +17,10 @@ public class ScreenController
 
     public void AddScreen(GameObject screen)
     {
-        // The found object goes to a local, so back remains null and the toggles below do nothing.
+        // Found once and kept, so the back button is hidden on LobbyPanel and shown elsewhere.
         if (back == null)
         {
-            var temp = GameObject.FindGameObjectWithTag("ButtonBack");
+            back = GameObject.FindGameObjectWithTag("ButtonBack");
         }
 
         if (screen.name == "LobbyPanel")

@@ -70,7 +70,7 @@ public class SessionManager : MonoSingleton<SessionManager>
                 SaveSessionsData();
                 StartSession();
             }
-            else
+            else if (_startPauseTime != DateTime.MinValue)
             {
                 _timePauses += curPauseTime;
             }

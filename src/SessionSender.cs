@@ -21,6 +21,8 @@ public class SessionSender : MonoBehaviour
             yield break;
         }
 
+        // GetSessionsJson sent every session but the newest, counted before the upload starts.
+        int sentCount = SessionManager.I.SessionsDB.AllSessionsInfo.Count - 1;
         byte[] body = Encoding.UTF8.GetBytes(sessionsJson);
         DownloadHandler dH = new DownloadHandlerBuffer();
         UploadHandler upH = new UploadHandlerRaw(body);
@@ -32,15 +34,16 @@ public class SessionSender : MonoBehaviour
         SendingData = false;
         if (!request.isHttpError && !request.isNetworkError && request.responseCode == 200)
         {
-            // Removes everything except the newest (still running) session, matching what
-            // GetSessionsJson sent.
-            SessionManager.I.SessionsDB.AllSessionsInfo.RemoveRange(0, SessionManager.I.SessionsDB.AllSessionsInfo.Count - 1);
+            // Removes only the sessions that were sent; one finished during the upload stays for
+            // the next.
+            SessionManager.I.SessionsDB.AllSessionsInfo.RemoveRange(0, sentCount);
             SessionManager.I.SaveSessionsData();
         }
         else
         {
             Debug.LogError("request.isHttpError : " + request.responseCode);
         }
+        request.Dispose();
     }
     /// <summary>
     /// Wrapper needed because JsonUtility cannot serialize a bare list; the last session is

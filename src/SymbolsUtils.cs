@@ -18,18 +18,23 @@ public class SymbolsUtils
 
     /// <summary>
     /// Places every word on the grid, one word per call to SetLetterToBubble, using the word's list
-    /// index as its id.
+    /// index as its id; a placement that reset the grid has placed every word again, so it stops.
     /// </summary>
     public static void InitBubbles(List<CellBubble> _bubbles, List<string> _wordsList) {
         Bubbles = _bubbles;
         Words = _wordsList;
 
         for (int i = 0; i < _wordsList.Count; i++) {
-            SetLetterToBubble(_wordsList[i].ToUpper(), i);
+            if (!SetLetterToBubble(_wordsList[i].ToUpper(), i)) {
+                return;
+            }
         }
     }
 
-    private static void SetLetterToBubble(string _text, int _wordId)
+    /// <summary>
+    /// Returns false when the word did not fit and the grid was reset and filled again.
+    /// </summary>
+    private static bool SetLetterToBubble(string _text, int _wordId)
     {
         List<CellBubble> emptyCells = new List<CellBubble>();
         foreach (CellBubble cell in Bubbles) {
@@ -42,7 +47,7 @@ public class SymbolsUtils
         // scratch.
         if (emptyCells.Count == 0) {
             ResetCollision(Bubbles);
-            return;
+            return false;
         }
 
         // A word starts on a random empty cell and then walks to random empty neighbours, so its
@@ -75,9 +80,10 @@ public class SymbolsUtils
                 ResetCollision(Bubbles);
                 // ResetCollision has already re-placed all the words, so this placement must stop
                 // here.
-                break;
+                return false;
             }
         }
+        return true;
     }
 
     /// <summary>
@@ -133,6 +139,7 @@ public class SymbolsUtils
                     // Any cell from another word breaks the run, so "AB" followed by an X cell and
                     // then "C" does not spell "ABC".
                     buffer.Length = 0;
+                    bubbles.Clear();
                 }
             }
             // The buffer is cleared for each word id so letters never carry over from one word to

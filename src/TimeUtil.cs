@@ -31,7 +31,8 @@ public class TimeUtil
         DateTime myDateTime = new DateTime(1970, 1, 1);
         var timestamp = (long)DateTime.Now.Subtract(myDateTime).TotalSeconds;
 
-        var endTime = (long)unixTime - timestamp;
+        // An end already passed shows zero.
+        var endTime = Math.Max((long)unixTime - timestamp, 0);
 
         return UnixTimestampToDateTime(endTime).ToString("HH:mm:ss");
     }
@@ -40,7 +41,7 @@ public class TimeUtil
     {
         DateTime myDateTime = new DateTime(1970, 1, 1);
         var timestamp = (long)DateTime.Now.Subtract(myDateTime).TotalSeconds;
-        var endTime = (long)unixTime - timestamp;
+        var endTime = Math.Max((long)unixTime - timestamp, 0);
 
         // Hours are not wrapped at 24, so 90000 seconds shows as "25:00:00".
         int hours = (int)endTime / 3600;

@@ -41,6 +41,7 @@ public class TouchListener : MonoBehaviour
                             DrawEffect(t);
                         }
                         break;
+                    case TouchPhase.Canceled:
                     case TouchPhase.Ended:
                         if (_curFingerId == t.fingerId)
                             _curFingerId = -1;

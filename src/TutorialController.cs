@@ -18,8 +18,7 @@ public class TutorialController
     }
 
     /// <summary>
-    /// After the last step the tutorial is closed, yet a step 3 builder is still built, because the
-    /// method does not return after closing.
+    /// After the last step the tutorial is closed and no further step is built.
     /// </summary>
     public IEnumerator NextTutorialStep()
     {
@@ -27,6 +26,7 @@ public class TutorialController
 
         if (currentStep == 0 || currentStep > STEP_COUNT) {
             CloseTutorialType();
+            yield break;
         }
 
         builder = DetectBuilder.GetTutorialBuilder(currentStep);
@@ -48,6 +48,7 @@ public class TutorialController
 
         if (currentStep == 0 || currentStep > STEP_COUNT) {
             CloseTutorial();
+            yield break;
         }
 
         builder = DetectBuilder.GetHelpBuilder(currentStep);

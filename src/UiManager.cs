@@ -68,6 +68,12 @@ public class UiManager : MonoBehaviour
             AudioManager.I.PlayAudio("UI click", false);
             if (TutorialManager.I.IsTutorialActive)
             {
+                // The help tutorial is shown over a level and closes back to it.
+                if (GetPanel(PanelType.GamePanel).activeSelf)
+                {
+                    TutorialManager.I.CloseTutorial();
+                    return;
+                }
                 ScreenController.getInstance().RefreshScreenStack();
                 var lobbyPanel = GamePanels.Single(p => p.name == "LobbyPanel");
                 OpenPanel(lobbyPanel);

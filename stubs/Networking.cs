@@ -80,7 +80,7 @@ namespace UnityEngine.Networking
         internal UnityWebRequest request;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
         public string url;
@@ -123,6 +123,9 @@ namespace UnityEngine.Networking
             }, TaskScheduler.Default);
             return op;
         }
+
+        /// <summary>The request holds nothing native here, so there is nothing to release.</summary>
+        public void Dispose() { }
     }
 }
 
@@ -136,7 +139,7 @@ namespace UnityEngine
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", _fields));
     }
 
-    public sealed class WWW : CustomYieldInstruction
+    public sealed class WWW : CustomYieldInstruction, IDisposable
     {
         volatile bool _done;
         public string text { get; private set; } = "";
@@ -156,5 +159,7 @@ namespace UnityEngine
                 _done = true;
             }, System.Threading.Tasks.TaskScheduler.Default);
         }
+
+        public void Dispose() { }
     }
 }

@@ -161,7 +161,7 @@ public class HintBankTests
         Assert.Single(SessionManager.I.CurrentSessionInfo.purchasesToken);
         Assert.True(game.Active("Dialog"));
         Assert.Equal("You got 10 hints!", UiManager.I.Dialog.GetComponent<DialogController>().BodyText.text);
-        Assert.Contains(game.Host.Log, l => l.StartsWith("[analytics] use_hint purchase_id=hints_10"));
+        Assert.Contains(game.Host.Log, l => l.StartsWith("[analytics] buy_hint purchase_id=hints_10"));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -79,6 +80,33 @@ public class LevelTests
         Assert.Equal(4, Pops(game) - pops);
         Assert.True(LevelManager.I._smallBubbles.Single(s => s.word == LevelManager.I._words[0]).isFinded);
         Assert.Equal(3, LevelManager.I._bubbles.Count(c => c.isFinded));
+
+        // An undo on an empty trail, or on one bubble, leaves a trail that can still be cleared.
+        game.Host.Run(() =>
+        {
+            BubbleDrawController.I.DeleteLastPathEffect();
+            BubbleDrawController.I.AddBubble(start.bubble);
+            BubbleDrawController.I.DeleteLastPathEffect();
+            BubbleDrawController.I.DestroyBubles();
+        });
+    }
+
+    [Fact]
+    public void EachWordIsPlacedOnceOnAGridWithCellsToSpare()
+    {
+        using var game = new GameSession();
+        game.OpenFirstLevel();
+        var category = DataManager.I.GameDB.AllLevelsInfo[0];
+        var level = category.levels[0];
+        level.languages.Single(l => l.language == LanguageEnum.English).words = new List<string> { "ELEPHANT", "OWL" };
+
+        for (int seed = 0; seed < 40; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            game.Host.Run(() => CategoryManager.I.SelectLevel(category, level));
+            game.Host.Step(2);
+            Assert.Equal(new[] { 8, 3 }, new[] { 0, 1 }.Select(w => LevelManager.I._bubbles.Count(c => c.wordId == w)));
+        }
     }
 
     [Fact]

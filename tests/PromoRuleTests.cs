@@ -59,6 +59,8 @@ public class PromoRuleTests
         oneOf.promoIdOneOfCompleteBefore = new long[] { 1, 3 };
         Assert.True(Check(oneOf));
         oneOf.promoIdOneOfCompleteBefore = new long[] { 1, 4 };
+        Assert.True(Check(oneOf));
+        oneOf.promoIdOneOfCompleteBefore = new long[] { 2, 3 };
         Assert.False(Check(oneOf));
 
         var levels = Common();

@@ -37,6 +37,35 @@ public class ServerTests
     }
 
     [Fact]
+    public void AnExpiredTokenIsExchangedAgainAndAFailedExchangeIsRetried()
+    {
+        using var game = new GameSession();
+        Assert.True(game.Host.StepUntil(() => DataManager.I.GameDB.ServerToken != ""));
+        var token = DataManager.I.GameDB.ServerToken;
+        DataManager.I.GameDB.ServerTokenExpires = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;
+        DataManager.I.SaveData();
+
+        game.Launch(() => Application.internetReachability = NetworkReachability.NotReachable);
+        Assert.True(game.Host.StepUntil(() => game.Host.Find("AuthLog").GetComponent<TextMeshProUGUI>().text.Contains("Eroor requesting BackTokenZ")));
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        Assert.True(game.Host.StepUntil(() => Exchanges(game) == 2 && AuthManager.I.BackToken != token && AuthManager.I.BackToken != ""));
+        Assert.Equal(AuthManager.I.BackToken, DataManager.I.GameDB.ServerToken);
+    }
+
+    [Fact]
+    public void AuthDisabledBeforeFirebaseIsReadyStopsQuietly()
+    {
+        using var game = new GameSession();
+        var host = GameStart.Launch(game.Folder, game.Server.Url);
+        Assert.True(host.StepUntil(() => AuthManager.I != null));
+
+        host.Run(() => AuthManager.I.enabled = false);
+
+        Assert.Empty(host.Errors);
+    }
+
+    [Fact]
     public void FinishedSessionsAreUploadedByTheNextLaunch()
     {
         using var game = new GameSession();
@@ -64,23 +93,42 @@ public class ServerTests
         Assert.Equal(2, SessionManager.I.CurrentSessionInfo.id);
     }
 
+    static void LongPause(GameSession game)
+    {
+        game.Host.Focus(false);
+        typeof(SessionManager).GetField("_startPauseTime", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(SessionManager.I, DateTime.UtcNow.AddMinutes(-11));
+        game.Host.Focus(true);
+    }
+
     [Fact]
     public void APauseOfOverTenMinutesStartsANewSession()
     {
         using var game = new GameSession();
         var first = SessionManager.I.CurrentSessionInfo;
-        var pauseStart = typeof(SessionManager).GetField("_startPauseTime", BindingFlags.Instance | BindingFlags.NonPublic);
         game.Host.Focus(false);
         game.Host.Focus(true);
         Assert.Same(first, SessionManager.I.CurrentSessionInfo);
 
-        game.Host.Focus(false);
-        pauseStart.SetValue(SessionManager.I, DateTime.UtcNow.AddMinutes(-11));
-        game.Host.Focus(true);
+        LongPause(game);
 
         Assert.True(first.IsFinished);
         Assert.Equal(first.id + 1, SessionManager.I.CurrentSessionInfo.id);
         Assert.Equal(2, SessionManager.I.SessionsDB.AllSessionsInfo.Count);
+    }
+
+    [Fact]
+    public void ASessionFinishedDuringAnUploadIsSentNext()
+    {
+        using var game = new GameSession();
+        game.Host = GameStart.Launch(game.Folder, game.Server.Url);
+        Assert.True(game.Host.StepUntil(() => game.Host.Find("SessionSender")?.GetComponent<SessionSender>().SendingData == true));
+
+        LongPause(game);
+
+        Assert.True(game.Host.StepUntil(() => game.Server.Sessions.Count == 2 && SessionManager.I.SessionsDB.AllSessionsInfo.Count == 1));
+        Assert.Equal(new[] { 1, 2 }, game.Server.Sessions.Select(s => (int)s["id"]));
+        Assert.Equal(3, SessionManager.I.SessionsDB.AllSessionsInfo[0].id);
     }
 
     static void ShowActionDeal(GameSession game)

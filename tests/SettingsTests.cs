@@ -82,6 +82,29 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ALanguageChangeRebuildsTheOpenedCategorysLevels()
+    {
+        using var game = new GameSession();
+        game.OpenFirstLevel();
+        DataManager.I.GameDB.AllLevelsInfo[1].isOpen = true;
+        game.Host.Run(() => SettingsManager.I.OpenChangeLanguage());
+        game.Click("Russian");
+        game.PlayLevel();
+        game.Click("Back");
+
+        game.Click("2");
+        Assert.Equal(new[] { "КОТ", "ЛЕВ", "ВОЛ" }, LevelManager.I._words);
+        game.Click("Back");
+        game.Click("Back");
+        game.Click("Категория 2");
+        game.Host.Run(() => SettingsManager.I.OpenChangeLanguage());
+        game.Click("English");
+
+        Assert.Equal("Category 2", CategoryManager.I.CategoryHeadText.text);
+        Assert.Equal(2, game.Host.Find("LevelContainer").GetComponentsInChildren<Button>().Length);
+    }
+
+    [Fact]
     public void BackAndEscapeGoToThePreviousScreen()
     {
         using var game = new GameSession();
@@ -173,6 +196,7 @@ public class SettingsTests
 
         Assert.True(DataManager.I.GameDB.IsTutorialPassed);
         Assert.True(game.Active("CategoriesPanel") && !game.Active("TutorialWindow"));
+        Assert.False(TutorialManager.I.Step3_Block1_Tutorial.activeSelf || TutorialManager.I.Block3_Tutorial.activeSelf);
         game.Click("Back");
         game.Click("Play");
         Assert.True(game.Active("CategoriesPanel") && !TutorialManager.I.IsTutorialActive);
@@ -193,6 +217,13 @@ public class SettingsTests
         Assert.True(game.Active("Step3_Block1_Help"));
         game.Click("Next");
         Assert.False(game.Active("TutorialWindow") || TutorialManager.I.IsTutorialActive);
+        Assert.False(TutorialManager.I.Step3_Block1_Help.activeSelf || TutorialManager.I.Block3_Help.activeSelf);
+        Assert.True(game.Active("GamePanel"));
+
+        game.Click("Help");
+        game.Host.PressEscape();
+        game.Host.Wait(0.5f);
+        Assert.False(game.Active("TutorialWindow") || TutorialManager.I.IsTutorialActive);
         Assert.True(game.Active("GamePanel"));
     }
 
@@ -211,6 +242,9 @@ public class SettingsTests
         host.Wait(2);
 
         Assert.Null(host.Find("SplashOverlay"));
+        var bottom = host.Find("PirateBottom").GetComponent<RectTransform>().sizeDelta;
+        Assert.Equal(1080, bottom.x);
+        Assert.Equal(744.3777f / 320.99f, bottom.x / bottom.y, 2);
         var pirate = host.Find("PirateArmature").GetComponent<UnityArmatureComponent>();
         Assert.True(pirate.animation.isPlaying);
         host.Click("Bank");
