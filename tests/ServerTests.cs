@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using GameServerStandIn;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -121,10 +122,14 @@ public class ServerTests
     public void ASessionFinishedDuringAnUploadIsSentNext()
     {
         using var game = new GameSession();
-        game.Host = GameStart.Launch(game.Folder, game.Server.Url);
-        Assert.True(game.Host.StepUntil(() => game.Host.Find("SessionSender")?.GetComponent<SessionSender>().SendingData == true));
-
-        LongPause(game);
+        Assert.True(game.Host.StepUntil(() => DataManager.I.GameDB.ServerToken != ""));
+        // The server answers nothing while its state is held, so the upload stays in flight.
+        lock (typeof(GameServer).GetField("_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Server))
+        {
+            game.Host = GameStart.Launch(game.Folder, game.Server.Url);
+            Assert.True(game.Host.StepUntil(() => game.Host.Find("SessionSender")?.GetComponent<SessionSender>().SendingData == true));
+            LongPause(game);
+        }
 
         Assert.True(game.Host.StepUntil(() => game.Server.Sessions.Count == 2 && SessionManager.I.SessionsDB.AllSessionsInfo.Count == 1));
         Assert.Equal(new[] { 1, 2 }, game.Server.Sessions.Select(s => (int)s["id"]));
