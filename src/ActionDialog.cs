@@ -78,8 +78,8 @@ public class ActionDialog : MonoBehaviour, IPromoDialog
             // Shown as a percentage saving. Example: a bank item with 10 hints and a promo with 25
             // gives (1 - 10/25) * 100 = 60%.
             float benefit = (1f - ((float)item.HintCount / (float)model.defaultValue)) * 100;
-            int perAssets = Mathf.Abs((int)benefit);
-            Benefit.text = perAssets.ToString() + "%";
+            int percent = Mathf.Abs((int)benefit);
+            Benefit.text = percent.ToString() + "%";
         }
 
         if (Timer != null) {

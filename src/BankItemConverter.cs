@@ -76,7 +76,7 @@ public class BankItemConverter
     /// <summary>
     /// Same priority order as GetType.
     /// </summary>
-    public static BankItemEnum GetTypeType(BankModel model)
+    public static BankItemEnum GetItemType(BankModel model)
     {
         var result = BankItemEnum.None;
 

@@ -98,11 +98,11 @@ public class BubblesFabric : MonoBehaviour
             bubble.GetComponent<Image>().enabled = false;
             bubble.GetComponentInChildren<TextMeshProUGUI>().enabled = false;
             bubble.GetComponentInChildren<Text>().enabled = false;
-            CellBubble temp = new CellBubble();
-            temp.bubble = bubble;
-            temp.index = i;
+            CellBubble cell = new CellBubble();
+            cell.bubble = bubble;
+            cell.index = i;
 
-            cellBubbles.Add(temp);
+            cellBubbles.Add(cell);
         }
 
         return cellBubbles;
@@ -179,8 +179,8 @@ public class BubblesFabric : MonoBehaviour
         if (count == 0)
         { return; }
         // Each word row gets an equal share of the container height, rounded down to an integer.
-        int cellWidth = (int)ContainerCompleteGameWords.GetComponent<RectTransform>().rect.height / count;
-        Vector2 newSize = new Vector2(ContainerCompleteGameWords.GetComponent<RectTransform>().rect.width, cellWidth);
+        int rowHeight = (int)ContainerCompleteGameWords.GetComponent<RectTransform>().rect.height / count;
+        Vector2 newSize = new Vector2(ContainerCompleteGameWords.GetComponent<RectTransform>().rect.width, rowHeight);
         // The prefab itself is resized, so the size carries over to every instance made after
         // this.
         PrefabPanelBubbleWordCompleteGame.GetComponent<RectTransform>().sizeDelta = newSize; // init panel size

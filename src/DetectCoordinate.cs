@@ -11,10 +11,10 @@ public class DetectCoordinate : MonoBehaviour
     public void DetectCoordinateCenter()
     {
         RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
-        Vector3 viewportPos01 = rectTransform.rect.center;
-        viewportPos01 = rectTransform.TransformPoint(viewportPos01);
+        Vector3 center = rectTransform.rect.center;
+        center = rectTransform.TransformPoint(center);
 
         GameObject newPref = Instantiate(prefab, Vector2.zero, Quaternion.identity, gameObject.transform.parent.transform);
-        newPref.transform.position = viewportPos01;
+        newPref.transform.position = center;
     }
 }

@@ -79,11 +79,11 @@ public class HintConverter : MonoBehaviour
 
         // Integer division: 25 gems at cost 10 gives 2 hints, leftover 5 gems stay.
         addHints = gems / hintCoast;
-        bool moreThanOne = addHints < 1 ? false : true;
+        bool atLeastOne = addHints < 1 ? false : true;
 
         TextGemsInRightSide.text = TextUtil.GetString("dialog_exchange_text_gems", gems);
 
-        if(moreThanOne)
+        if(atLeastOne)
         {
             var textHave = LocalizationManager.GetTextByKey("dialog_exchange_text_have_hint");
             var hint = TextUtil.GetString("dialog_exchange_text_hint", addHints);
@@ -106,8 +106,8 @@ public class HintConverter : MonoBehaviour
 
         // Exactly one of the two panels is shown: buy when at least one hint is affordable,
         // otherwise watch an ad.
-        BuyGems.SetActive(moreThanOne);
-        WatchAd.SetActive(!moreThanOne);
+        BuyGems.SetActive(atLeastOne);
+        WatchAd.SetActive(!atLeastOne);
 
     }
 

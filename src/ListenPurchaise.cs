@@ -51,7 +51,7 @@ public class ListenPurchaise : MonoBehaviour
         AnaliticsManager.I.BuyHint(args.purchasedProduct.definition.id, value);
     }
 
-    void OnApplicationFocus(bool pauseStatus)
+    void OnApplicationFocus(bool hasFocus)
     {
     }
 

@@ -90,11 +90,11 @@ public class PirateImageSizeController : MonoBehaviour
         yield return null;
 
         // E.g. a new width of 1488.76 against 744.38 gives 2, doubling the pirate's scale.
-        var _newScale = BottomImage.GetComponent<RectTransform>().sizeDelta.x / _startDefaultWidth;
+        var newScale = BottomImage.GetComponent<RectTransform>().sizeDelta.x / _startDefaultWidth;
         _count++;
         yield return null;
 
-        _scalePirate *= _newScale;
+        _scalePirate *= newScale;
         yield return null;
 
         Pirate.GetComponent<RectTransform>().localScale = new Vector3(_scalePirate, _scalePirate, _scalePirate);

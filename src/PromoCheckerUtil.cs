@@ -124,9 +124,9 @@ public class PromoCheckerUtil
         return isOk;
     }
 
-    private static bool CheckPromoBuyBefore(long[] promoIdCompleteBefore)
+    private static bool CheckPromoBuyBefore(long[] promoIdBuyBefore)
     {
-        if (promoIdCompleteBefore.Length == 0) {
+        if (promoIdBuyBefore.Length == 0) {
             return true;
         }
 
@@ -135,7 +135,7 @@ public class PromoCheckerUtil
 
         var models = holder.models;
 
-        foreach (long promoId in promoIdCompleteBefore) {
+        foreach (long promoId in promoIdBuyBefore) {
             PromoItemModel currentModel = models.SingleOrDefault(m => m.id == promoId);
 
             if (currentModel == null) {

@@ -27,7 +27,7 @@ public class PromoInfoSetter : MonoBehaviour
     private bool _isDataRefresh;
     private bool _isDataRequestInProcess;
 
-    private const string URLSessions = "https://api.cyretra.example/wordBubbles/bank-product/get-list";
+    private const string URL_BANK_PRODUCTS = "https://api.cyretra.example/wordBubbles/bank-product/get-list";
 
     /// <summary>
     /// Deal list is requested on frame 0, 100, 200 and so on while no load has succeeded.
@@ -74,7 +74,7 @@ public class PromoInfoSetter : MonoBehaviour
         }
         _isDataRequestInProcess = true;
 
-        UnityWebRequest request = new UnityWebRequest(URLSessions, "GET");
+        UnityWebRequest request = new UnityWebRequest(URL_BANK_PRODUCTS, "GET");
         request.SetRequestHeader("Authorization", "Bearer " + _backToken);
         request.SetRequestHeader("Content-type", "application/json");
         request.downloadHandler = new DownloadHandlerBuffer();
@@ -103,11 +103,11 @@ public class PromoInfoSetter : MonoBehaviour
                     var itemDb = oldList.SingleOrDefault(i => i.ProductId == model.productId );
                     if (itemDb != null)
                     {
-                        var typeType = BankItemConverter.GetTypeType(model);
+                        var itemType = BankItemConverter.GetItemType(model);
                         itemDb.HintCount = model.value;
                         itemDb.HintOldCount = model.valueAdditional;
-                        itemDb.itemType = typeType;
-                        if (typeType == BankItemEnum.LimitedTimeOffer)
+                        itemDb.itemType = itemType;
+                        if (itemType == BankItemEnum.LimitedTimeOffer)
                         {
                             itemDb.TimeLimit = model.timeOffer;
                         }

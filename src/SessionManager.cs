@@ -58,9 +58,9 @@ public class SessionManager : MonoSingleton<SessionManager>
         }
     }
 
-    private void OnApplicationFocus(bool pauseStatus)
+    private void OnApplicationFocus(bool hasFocus)
     {
-        if (pauseStatus)
+        if (hasFocus)
         {
             var curPauseTime = (DateTime.UtcNow - _startPauseTime).TotalSeconds;
             Debug.Log("curPauseTime " + curPauseTime + " " + _startPauseTime);

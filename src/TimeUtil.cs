@@ -18,18 +18,18 @@ public class TimeUtil
 
     public static bool CheckIfTimeNotOver(double unixTime)
     {
-        DateTime myDateTime = new DateTime(1970, 1, 1);
+        DateTime unixStart = new DateTime(1970, 1, 1);
         // Local time is measured against the epoch, so the offset is the device's time zone, not
         // UTC.
-        var timestamp = (long)DateTime.Now.Subtract(myDateTime).TotalSeconds;
+        var timestamp = (long)DateTime.Now.Subtract(unixStart).TotalSeconds;
 
         return ((long)unixTime - timestamp) > 0;
     }
 
     public static string GetTimeLeftString(double unixTime)
     {
-        DateTime myDateTime = new DateTime(1970, 1, 1);
-        var timestamp = (long)DateTime.Now.Subtract(myDateTime).TotalSeconds;
+        DateTime unixStart = new DateTime(1970, 1, 1);
+        var timestamp = (long)DateTime.Now.Subtract(unixStart).TotalSeconds;
 
         // An end already passed shows zero.
         var endTime = Math.Max((long)unixTime - timestamp, 0);
@@ -39,8 +39,8 @@ public class TimeUtil
 
     public static string GetTimeLeftStringCustom(double unixTime)
     {
-        DateTime myDateTime = new DateTime(1970, 1, 1);
-        var timestamp = (long)DateTime.Now.Subtract(myDateTime).TotalSeconds;
+        DateTime unixStart = new DateTime(1970, 1, 1);
+        var timestamp = (long)DateTime.Now.Subtract(unixStart).TotalSeconds;
         var endTime = Math.Max((long)unixTime - timestamp, 0);
 
         // Hours are not wrapped at 24, so 90000 seconds shows as "25:00:00".

@@ -81,16 +81,16 @@ public class TutorialController
     private void Animate_Step3()
     {
         List<Vector3> Points = new List<Vector3>();
-        var test = TutorialManager.I.CoordinateHelper;
+        var helper = TutorialManager.I.CoordinateHelper;
 
         // The helper is parented to each letter and then moved to the dialog panel, which turns
         // the letter's position into panel-local coordinates. Each point is then divided by the
         // helper's x scale.
         foreach (var el in TutorialManager.I.Letters_Step3_help) {
-            test.transform.SetParent(el.transform);
-            test.transform.localPosition = Vector3.zero;
-            test.transform.SetParent(UiManager.I.DialogPanel.transform);
-            Vector3 newPos = test.transform.localPosition / test.transform.localScale.x;
+            helper.transform.SetParent(el.transform);
+            helper.transform.localPosition = Vector3.zero;
+            helper.transform.SetParent(UiManager.I.DialogPanel.transform);
+            Vector3 newPos = helper.transform.localPosition / helper.transform.localScale.x;
             Points.Add(newPos);
         }
 
@@ -99,7 +99,7 @@ public class TutorialController
         AnimateHand(Points);
         DrawLines(Points);
 
-        test.transform.SetParent(TutorialManager.I.TutorialPanel.transform);
+        helper.transform.SetParent(TutorialManager.I.TutorialPanel.transform);
     }
 
     /// <summary>

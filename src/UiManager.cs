@@ -55,8 +55,8 @@ public class UiManager : MonoBehaviour
         _topBubbles = GameObject.FindGameObjectWithTag("TopBubbles");
         _backButton = GameObject.FindGameObjectWithTag("ButtonBack");
         ColorDialog.transform.parent.gameObject.SetActive(false);
-        var firstOrDefault = GamePanels.Single(p => p.name == "LobbyPanel");
-        OpenPanel(firstOrDefault);
+        var lobbyPanel = GamePanels.Single(p => p.name == "LobbyPanel");
+        OpenPanel(lobbyPanel);
         ColorProvider.getInstance().OnColorChangeEvent += ChangeColor;
         ChangeColor(ColorProvider.getInstance().ActualColor);
     }
@@ -254,7 +254,7 @@ public class UiManager : MonoBehaviour
     {
         BackgroundCommon.GetComponent<Image>().sprite = BackgroundCommonColor.Single(s => s.name == color.ToString());
         BackgroundLobbi.GetComponent<Image>().sprite = BackgroundLobbiColor.Single(s => s.name == color.ToString());
-        Sprite one = BubbleColorImage.Single(c => c.name == color.ToString());
+        Sprite defaultImage = BubbleColorImage.Single(c => c.name == color.ToString());
         Sprite findedImage = BubbleFindedImage.Single(c => c.name == color.ToString());
         foreach (var cell in LevelManager.I._bubbles)
         {
@@ -264,11 +264,11 @@ public class UiManager : MonoBehaviour
             }
             else
             {
-                cell.bubble.GetComponent<Image>().sprite = one;
+                cell.bubble.GetComponent<Image>().sprite = defaultImage;
             }
 
             cell.bubble.GetComponent<ChangeBubble>().FindedImage = findedImage;
-            cell.bubble.GetComponent<ChangeBubble>().DefaultImage = one;
+            cell.bubble.GetComponent<ChangeBubble>().DefaultImage = defaultImage;
             Color c = new Color();
             switch (color)
             {
