@@ -77,7 +77,7 @@ public class ActionDialog : MonoBehaviour, IPromoDialog
         if (model.defaultValue != 0) {
             // Shown as a percentage saving. Example: a bank item with 10 hints and a promo with 25
             // gives (1 - 10/25) * 100 = 60%.
-            float benefit = (1f - ((float)item.HintCount / (float)model.defaultValue)) * 100;
+            float benefit = (1f - ((float)item.HintCount / model.defaultValue)) * 100;
             int percent = Mathf.Abs((int)benefit);
             Benefit.text = percent.ToString() + "%";
         }

@@ -313,7 +313,7 @@ public class AuthManager : MonoBehaviour
             // The raw response is wrapped under an UpdatesInfo key only for display; nothing is
             // parsed here.
             tmp = "{\"UpdatesInfo\":" + tmp + "}";
-            text.text = tmp.ToString();
+            text.text = tmp;
         }
         www.Dispose();
     }

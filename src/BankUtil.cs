@@ -14,8 +14,7 @@ public class BankUtil
         {
             if (transform.name == "TextBottom")
             {
-                string hintCountInerationResourseString = "dialog_exchange_text_hint";
-                string hintsText = TextUtil.GetString(hintCountInerationResourseString, item.HintCount);
+                string hintsText = TextUtil.GetString("dialog_exchange_text_hint", item.HintCount);
 
                 transform.gameObject.GetComponent<TextMeshProUGUI>().text = hintsText;
                 break;

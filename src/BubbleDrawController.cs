@@ -39,7 +39,7 @@ public class BubbleDrawController : MonoBehaviour
         var prevBubbleInt = _bubblePath.Count - 2;
 
         var currentBubble = _bubblePath[currentBubbleInt].Bubble;
-        var prevBubble = _bubblePath[prevBubbleInt].Bubble; ;
+        var prevBubble = _bubblePath[prevBubbleInt].Bubble;
 
         //detect coordinates
         var firstPos = DetectCenterCoordinate(currentBubble);

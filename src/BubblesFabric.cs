@@ -164,7 +164,7 @@ public class BubblesFabric : MonoBehaviour
             }
             Cells.Add(cellSmallBubble);
 
-            ContainerCellsSmallBubble.GetComponent<GridLayoutGroup>().cellSize = new Vector2(cellSpacing, cellSpacing); ;
+            ContainerCellsSmallBubble.GetComponent<GridLayoutGroup>().cellSize = new Vector2(cellSpacing, cellSpacing);
             ContainerCellsSmallBubble.GetComponent<GridLayoutGroup>().spacing = new Vector2(cellSpacing / 10, cellSpacing / 10);
             // Spacing is a tenth of the cell size both inside a word row and between rows.
             ContainerPanelSmallBubble.GetComponent<VerticalLayoutGroup>().spacing = cellSpacing / 10;
@@ -224,8 +224,7 @@ public class BubblesFabric : MonoBehaviour
         }
         if (cell.y  * max + cell.y * 0.1f * max > cell.x)
         {
-            float diff = (cell.x * 0.85f) / max;
-            cell.y = diff;
+            cell.y = (cell.x * 0.85f) / max;
         }
         return cell;
     }

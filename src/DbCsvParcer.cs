@@ -54,7 +54,7 @@ public class DbCsvParcer
             {
                 CategoryLanguage languages = new CategoryLanguage();
 
-                var language = fileData[i, 0].ToString();
+                var language = fileData[i, 0];
 
                 languages.language = DetectLanguage(language);
                 // The category id is appended to each display name, so "Animals" with id 3 shows

@@ -18,12 +18,7 @@ public class LevelUtil
 
         foreach (var category in categories)
         {
-            openLevel = category.levels.SingleOrDefault(l => {
-                var flag = true;
-
-                return l.isComplete == false 
-                    && l.isOpen == flag;
-            });
+            openLevel = category.levels.SingleOrDefault(l => l.isComplete == false && l.isOpen);
             
             if (openLevel != null)
             {

@@ -17,11 +17,7 @@ public class ListenPurchaise : MonoBehaviour
     }
     private void PurchaseManager_OnPurchaseConsumable(PurchaseEventArgs args)
     {
-        var promoIsActive = DataManager.I.GameDB.UserPromoHolder.models.SingleOrDefault(m =>
-        {
-            bool s = true;
-            return m.isActivePurchase == s;
-        });
+        var promoIsActive = DataManager.I.GameDB.UserPromoHolder.models.SingleOrDefault(m => m.isActivePurchase);
         var value = 0;
         if (promoIsActive != null)
         {
@@ -46,8 +42,7 @@ public class ListenPurchaise : MonoBehaviour
         
         PurchaseManager.I.IsPurchasinginProgress = false;
         Handheld.StopActivityIndicator();
-        SessionChange sessionChange = new SessionChange();
-        sessionChange.PurchaseProcess(value, args.purchasedProduct.definition.id, args.purchasedProduct.transactionID);
+        new SessionChange().PurchaseProcess(value, args.purchasedProduct.definition.id, args.purchasedProduct.transactionID);
         AnaliticsManager.I.BuyHint(args.purchasedProduct.definition.id, value);
     }
 

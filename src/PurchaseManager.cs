@@ -225,7 +225,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
         }
         else
         {
-            Debug.Log(string.Format("ProcessPurchase: FAIL. Unrecognized product: '{0}'", args.purchasedProduct.definition.id));;
+            Debug.Log(string.Format("ProcessPurchase: FAIL. Unrecognized product: '{0}'", args.purchasedProduct.definition.id));
         }
 
         return PurchaseProcessingResult.Complete;

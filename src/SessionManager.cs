@@ -83,7 +83,7 @@ public class SessionManager : MonoSingleton<SessionManager>
 
     private void SessionState()
     {
-        CurrentSessionInfo.sessionDuration += (int)(_savePeriod);
+        CurrentSessionInfo.sessionDuration += (int)_savePeriod;
         SaveSessionsData();
         _timeFull = (DateTime.UtcNow - _startTime).TotalSeconds;
 
@@ -166,7 +166,7 @@ public class SessionManager : MonoSingleton<SessionManager>
 
     public void LoadSessionsData()
     {
-        if ((PlayerPrefs.HasKey(KEY)))
+        if (PlayerPrefs.HasKey(KEY))
         {
             string json = PlayerPrefs.GetString(KEY);
             JsonUtility.FromJsonOverwrite(json, SessionsDB);

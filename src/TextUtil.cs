@@ -33,6 +33,6 @@ public class TextUtil
         } else {
             result = "_plural_max";
         }
-        return LocalizationManager.GetTextByKey(keyPart + result); ;
+        return LocalizationManager.GetTextByKey(keyPart + result);
     }
 }
