@@ -213,7 +213,7 @@ namespace UnityEngine
             void StepDueFrames()
             {
                 double now = clock.Elapsed.TotalSeconds;
-                if (!focused) nextFrame = now;
+                if (!focused) { nextFrame = now; return; }
                 for (; nextFrame <= now; nextFrame += 1.0 / 60) Step();
             }
             void RunFor(double seconds)
